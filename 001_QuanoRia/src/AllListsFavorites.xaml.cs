@@ -440,7 +440,7 @@ namespace QuanoRia
             }
             else if (ret.Equals(AppResources.MoveDown))
             {
-                if (index == _soundTracks.Count)
+                if (index == _soundTracks.Count - 1)
                     return;
 
                 List<string> songList = _favoriteList.SongIndexes.Split(',').ToList();

@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using Acr.UserDialogs;
 using Xamarin.Forms;
 using BellaNor;
-using BellaNor.Items;
-using BellaNor.Database;
 using QuanoRia.Resources;
 using Rg.Plugins.Popup.Extensions;
 

@@ -1,4 +1,3 @@
-using elneviaPlaylistController_WCF_API;
 using System;
 using Newtonsoft.Json;
 using SQLite;

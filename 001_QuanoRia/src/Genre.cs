@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SQLite;
-using elneviaPlaylistController_WCF_API;
 
 namespace QuanoRia
 {

@@ -1,4 +1,3 @@
-using elneviaPlaylistController_WCF_API;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

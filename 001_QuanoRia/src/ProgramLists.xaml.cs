@@ -31,7 +31,7 @@ namespace QuanoRia
             // is shown and pull-to-refresh is never wired.
             if (!App.BellaNor.CurrentPlayer.LoadProgList)
             {
-                lbNotAvailable.Text = string.Format(Resources.AppResources.NotAvailable, Resources.AppResources.ProgramLists);
+                lbNotAvailable.Text = string.Format(QuanoRia.Resources.AppResources.NotAvailable, QuanoRia.Resources.AppResources.ProgramLists);
             }
             else
             {
@@ -76,7 +76,7 @@ namespace QuanoRia
         {
             base.OnAppearing();
 
-            Title = Resources.AppResources.ProgramLists;
+            Title = QuanoRia.Resources.AppResources.ProgramLists;
 
             // Reloads only when the player supports program lists, matching the constructor.
             if (Refresh && App.BellaNor.CurrentPlayer.LoadProgList)
@@ -92,7 +92,7 @@ namespace QuanoRia
             // the main thread.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                if (await DisplayAlert(Resources.AppResources.Exit, Resources.AppResources.ExitApp, Resources.AppResources.Yes, Resources.AppResources.No))
+                if (await DisplayAlert(QuanoRia.Resources.AppResources.Exit, QuanoRia.Resources.AppResources.ExitApp, QuanoRia.Resources.AppResources.Yes, QuanoRia.Resources.AppResources.No))
                 {
                     App.DeviceTools.Exit();
                 }

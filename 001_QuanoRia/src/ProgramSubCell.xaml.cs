@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using System;
 using System.Threading.Tasks;
-using FFImageLoading;
 using FFImageLoading.Forms;
 
 namespace QuanoRia

@@ -73,23 +73,23 @@ namespace QuanoRia
 
         async Task ShowPlaylistOptions(ProgramList program)
         {
-            var options = new string[] { Resources.AppResources.AddToPlaylist, Resources.AppResources.ReplaceCurrentPlaylist };
-            string result = await DisplayActionSheet(program.Name, Resources.AppResources.Cancel, null, options);
+            var options = new string[] { QuanoRia.Resources.AppResources.AddToPlaylist, QuanoRia.Resources.AppResources.ReplaceCurrentPlaylist };
+            string result = await DisplayActionSheet(program.Name, QuanoRia.Resources.AppResources.Cancel, null, options);
 
             // Null means the sheet was dismissed without a choice.
             if(result == null) return;
 
             // The choice is matched by its localized text, so these strings must equal the options
             // passed to the sheet.
-            if (result.Equals(Resources.AppResources.AddToPlaylist))
+            if (result.Equals(QuanoRia.Resources.AppResources.AddToPlaylist))
             {
                 App.BellaNor.Lists.AddToPlaylist(program.LoadName);
-                UserDialogs.Instance.Toast(String.Format(Resources.AppResources.AddedToPlaylist, program.Name));
+                UserDialogs.Instance.Toast(String.Format(QuanoRia.Resources.AppResources.AddedToPlaylist, program.Name));
 
-            }else if(result.Equals(Resources.AppResources.ReplaceCurrentPlaylist))
+            }else if(result.Equals(QuanoRia.Resources.AppResources.ReplaceCurrentPlaylist))
             {
                 App.BellaNor.Lists.ReplacePlaylist(program.LoadName);
-                UserDialogs.Instance.Toast(String.Format(Resources.AppResources.ReplacedPlaylist, program.Name));
+                UserDialogs.Instance.Toast(String.Format(QuanoRia.Resources.AppResources.ReplacedPlaylist, program.Name));
             }
         }
 

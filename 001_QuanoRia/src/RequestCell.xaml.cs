@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using System;
 using System.Threading.Tasks;
 using FFImageLoading.Forms;
-using FFImageLoading;
 using ImageSource = Xamarin.Forms.ImageSource;
 
 namespace QuanoRia

@@ -5,14 +5,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using QuanoRia.Resources;
-using QuanoRia.CustomRenderers;
 
 using Xamarin.Forms;
 using Acr.UserDialogs;
 using Xamarin.Forms.Xaml;
-using QuanoRia.Services;
 using Rg.Plugins.Popup.Extensions;
-using BellaNor.Enums;
 
 namespace QuanoRia
 {
@@ -42,6 +39,7 @@ namespace QuanoRia
             Title = AppResources.Search;
             sbSearch.Placeholder = AppResources.SearchBy;
             sbSearch.TextChanged += SbSearch_TextChanged;
+            sbSearch.SearchButtonPressed += SbSearch_SearchButtonPressed;
 
             etBpmFilterMin.TextChanged += EtBpmFilter_TextChanged;
             etBpmFilterMax.TextChanged += EtBpmFilter_TextChanged;

@@ -1,4 +1,3 @@
-using QuanoRia.Code.Views;
 using FFImageLoading.Forms;
 using System;
 using System.Threading.Tasks;

@@ -87,7 +87,7 @@ namespace QuanoRia
             };
             // The BPM frame is hidden entirely when BPMAvailable is false, so the time box stands
             // alone.
-            viewBPM.SetBinding(IsVisibleProperty, "BPMAvailable");
+            viewBPM.SetBinding(VisualElement.IsVisibleProperty, "BPMAvailable");
 
             // Both columns are Auto so the time and BPM boxes shrink to their text instead of
             // sharing the row width.

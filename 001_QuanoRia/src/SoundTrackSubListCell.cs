@@ -86,7 +86,7 @@ namespace QuanoRia
                 Children = {  lblBPM },
             };
             // The BPM frame disappears when BPMAvailable is false.
-            viewBPM.SetBinding(IsVisibleProperty, "BPMAvailable");
+            viewBPM.SetBinding(VisualElement.IsVisibleProperty, "BPMAvailable");
 
             // Auto columns keep the time and BPM boxes only as wide as their text.
             var gridRow2 = new Grid() { ColumnSpacing = 3 };

@@ -4,17 +4,12 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 
 using Android.App;
-using Android.Content;
 using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
-using Android.Widget;
 
 using static Android.Views.Display;
-using Java.Lang;
-using Java.Util;
 using QuanoRia.Helpers;
 
 namespace QuanoRia.Droid
@@ -78,7 +73,7 @@ namespace QuanoRia.Droid
 
         public void SetValues(Activity activity, WindowInsets windowInsets, bool isInMultiWindowMode)
         {
-            Resources resources = activity.Resources;
+            Android.Content.Res.Resources resources = activity.Resources;
             Display display = activity.Display;
 
             // Returning here leaves every value from the previous call unchanged.

@@ -8,5 +8,7 @@ namespace BellaNor
         Add = 0,
         Load = 1,
         Replace = 2,
+        AddAndPlay = Load,
+        ReplaceAndPlay = Replace,
     }
 }
