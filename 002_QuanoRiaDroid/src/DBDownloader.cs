@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 
@@ -16,15 +15,14 @@ namespace QuanoRia.Droid
         {
             try
             {
-                using (var client = new HttpClient())
-                {
-                    var database = await client.GetByteArrayAsync(dbUrl + regionCode);
-                    var lists = await client.GetStringAsync(dbUrl + regionCode + "/lists");
+                // The app's client carries the login's session cookie.
+                var client = App.BellaNor.HttpClient;
+                var database = await client.GetByteArrayAsync(dbUrl + regionCode);
+                var lists = await client.GetStringAsync(dbUrl + regionCode + "/lists");
 
-                    File.WriteAllBytes(Path.Combine(FileSystem.AppDataDirectory, dbName), database);
-                    File.WriteAllText(Path.Combine(FileSystem.AppDataDirectory, dbName + ".json"), lists);
-                    return true;
-                }
+                File.WriteAllBytes(Path.Combine(FileSystem.AppDataDirectory, dbName), database);
+                File.WriteAllText(Path.Combine(FileSystem.AppDataDirectory, dbName + ".json"), lists);
+                return true;
             }
             catch (Exception)
             {
