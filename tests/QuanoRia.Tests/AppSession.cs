@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using PhoneStandIn;
+using QuanoRia;
+using Xunit;
+
+[assembly: CollectionBehavior(CollectionBehavior.CollectionPerAssembly, DisableTestParallelization = true)]
+
+namespace QuanoRia.Tests
+{
+    /// <summary>
+    /// One test's world: the music server stand-in on a free loopback port, a fresh data folder and
+    /// the app started on the phone stand-in against them.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public WebApplication Server;
+        public Phone Phone;
+        public string Url;
+        public string DataDir;
+        HttpClient _client;
+
+        public AppSession(bool start = true)
+        {
+            Server = MusicServer.Server.Start("http://127.0.0.1:0");
+            Url = Server.Urls.First() + "/";
+            DataDir = Path.Combine(Path.GetTempPath(), "quanoria-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataDir);
+            Environment.SetEnvironmentVariable("QUANORIA_BASE_URL", Url);
+            Environment.SetEnvironmentVariable("QUANORIA_DATA_DIR", DataDir);
+            if (start)
+                Start();
+        }
+
+        /// <summary>Starts the app (again): a restart keeps the data folder and the server.</summary>
+        public void Start()
+        {
+            Phone = Phone.Start(() => new App(), typeof(QuanoRia.Droid.DeviceTools).Assembly);
+            Phone.Out = TextWriter.Null;
+            Phone.Settle();
+        }
+
+        /// <summary>Adds a player by its code on the Players page.</summary>
+        public void AddPlayer(string code)
+        {
+            Phone.Answer(code);
+            Phone.Tap("Add a player");
+        }
+
+        /// <summary>Adds a player and picks it, answering the import sheet if one is offered.</summary>
+        public void Pick(string code, string name, string importAnswer = "Later")
+        {
+            AddPlayer(code);
+            Phone.Answer(importAnswer);
+            Phone.Tap(name);
+            Phone.Settle();
+        }
+
+        /// <summary>What the server holds for a player, read over its own HTTP API.</summary>
+        public JsonNode ServerGet(string path)
+        {
+            if (_client == null)
+            {
+                _client = new HttpClient { BaseAddress = new Uri(Url) };
+                var login = _client.PostAsync("user/login", new FormUrlEncodedContent(new Dictionary<string, string>
+                { ["u"] = BellaNor.VellelorConstants.UserName, ["p"] = BellaNor.VellelorConstants.Password })).Result;
+                _client.DefaultRequestHeaders.Add("Cookie", login.Headers.GetValues("Set-Cookie"));
+            }
+            return JsonNode.Parse(_client.GetStringAsync(path).Result);
+        }
+
+        public void Dispose()
+        {
+            Phone?.Settle();
+            Phone?.Dispose();
+            _client?.Dispose();
+            Server.StopAsync().Wait();
+            try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        }
+    }
+}
