@@ -19,7 +19,7 @@ if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("QUANORIA_BASE_URL")
 
 var phone = Phone.Start(() => new App(), typeof(QuanoRia.Droid.DeviceTools).Assembly);
 string line;
-while ((line = Console.ReadLine()) != null)
+while (!phone.HasQuit && (line = Console.ReadLine()) != null)
 {
     var parts = line.Trim().Split(' ', 2);
     var arg = parts.Length > 1 ? parts[1] : "";

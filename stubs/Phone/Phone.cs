@@ -48,6 +48,9 @@ namespace PhoneStandIn
             get { lock (_lines) return _lines.ToArray(); }
         }
 
+        // Set once the app has asked the platform to end it.
+        public bool HasQuit { get; internal set; }
+
         // Exceptions the app left unhandled on the main thread (a real phone would crash).
         public Exception[] Errors
         {
@@ -91,13 +94,13 @@ namespace PhoneStandIn
         public void Settle() => Settle(TimeSpan.FromMilliseconds(300));
 
         // Waits until the main thread and the network have been quiet for that long and no loading
-        // dialog shows (at most 30 s).
+        // dialog or refreshing list shows (at most 30 s).
         public void Settle(TimeSpan quiet)
         {
             if (Thread.CurrentThread == _loop.Thread)
                 return;
             var end = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < end && !(_loop.Idle && _loading == null && Busy.QuietFor(quiet)))
+            while (DateTime.UtcNow < end && !(_loop.Idle && _loading == null && Busy.QuietFor(quiet) && !Run(Refreshing)))
                 Thread.Sleep(10);
         }
 

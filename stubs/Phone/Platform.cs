@@ -192,7 +192,11 @@ namespace PhoneStandIn
             }));
         }
 
-        public void QuitApplication() => _phone.Print("app quit");
+        public void QuitApplication()
+        {
+            _phone.Print("app quit");
+            _phone.HasQuit = true;
+        }
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
     }

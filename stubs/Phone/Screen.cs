@@ -124,6 +124,8 @@ namespace PhoneStandIn
             Settle();
         }
 
+        bool Refreshing() => Chain().LastOrDefault() is IElementController top && top.Descendants().OfType<ListView>().Any(l => l.IsRefreshing);
+
         List<Page> Chain()
         {
             var chain = new List<Page>();
