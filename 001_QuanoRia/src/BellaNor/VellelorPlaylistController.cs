@@ -154,6 +154,8 @@ namespace BellaNor
                         // next time.
                         cachedPlayListResponseString = responseString;
                     }
+                    else
+                        cachedPlayListResponseString = null;
 
                 }
             }

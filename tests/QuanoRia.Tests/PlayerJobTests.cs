@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using BellaNor;
+using QuanoRia.Helpers;
+using Xunit;
+
+namespace QuanoRia.Tests
+{
+    public class PlayerJobTests
+    {
+        internal static bool Until(Func<bool> done)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(10); !done(); Thread.Sleep(50))
+                if (DateTime.UtcNow > end)
+                    return false;
+            return true;
+        }
+
+        // Waits for the new row: a refresh still running could drop a player added meanwhile.
+        internal static void Add(AppSession s, string code, string name)
+        {
+            s.AddPlayer(code);
+            Assert.True(s.Phone.WaitFor("- " + name));
+        }
+
+        static void Pick(AppSession s, string code, string name, string importAnswer = null)
+        {
+            Add(s, code, name);
+            if (importAnswer != null)
+                s.Phone.Answer(importAnswer);
+            s.Phone.Tap(name);
+        }
+
+        internal static T Get<T>(AppSession s, Func<Task<T>> call) => s.Phone.Run(call).Result;
+
+        static JsonNode Status(AppSession s) => s.ServerGet("players/CAFE01/data/status");
+
+        // The server's playlist ids not played yet.
+        static string Queue(AppSession s) =>
+            string.Join(",", Status(s)["playlist"].AsArray().Where(t => (int)t["statusid"] != 0).Select(t => (int)t["id"]));
+
+        static string Setting(AppSession s, string key) => Status(s)["settings"][key].ToString();
+
+        [Fact]
+        public void J2_AddPlayerWithAndWithoutPincode_WrongCodeAlerts()
+        {
+            using var s = new AppSession();
+            Add(s, "BAR02_P1234", "Bar Noord");
+            Add(s, "CAFE01", "Cafe Quano");
+            Assert.Contains("- Bar Noord", s.Phone.Screen());
+            s.AddPlayer("NOPE99");
+            Assert.Contains("alert: Player not added | The player could not be added. Check the code and try again. [OK]", s.Phone.Lines);
+        }
+
+        [Fact]
+        public void J3_DeletePlayer()
+        {
+            using var s = new AppSession();
+            Add(s, "CAFE01", "Cafe Quano");
+            s.Phone.Answer("No");
+            s.Phone.Tap("Delete", "Cafe Quano");
+            Assert.Contains("- Cafe Quano", s.Phone.Screen());
+            s.Phone.Answer("Yes");
+            s.Phone.Tap("Delete", "Cafe Quano");
+            Assert.True(Until(() => !s.Phone.Screen().Contains("Cafe Quano")));
+            s.Start();
+            Assert.DoesNotContain("Cafe Quano", s.Phone.Screen());
+        }
+
+        [Fact]
+        public void J4_PickPlayer_ImportYes_ShowsTabs()
+        {
+            using var s = new AppSession();
+            Pick(s, "CAFE01", "Cafe Quano", "Yes");
+            Assert.True(s.Phone.WaitFor("tabs: Program lists | All lists | *Playlist* | Requests | Add media"));
+            Assert.Equal(VellelorConstants.AppVersion, Setting(s, "appversion"));
+            Assert.True(File.Exists(Path.Combine(s.DataDir, "soundtracks_NL.db3")));
+            Assert.Equal(VellelorConstants.DatabaseVersion, SettingsHelpers.DatabaseVersion);
+            Assert.NotNull(Get(s, () => App.BellaNor.Database.GetFavoriteList(1)));
+            Assert.Equal("101,105,110", Get(s, () => App.BellaNor.Database.GetFavoriteList("Mixtape from the bar")).SongIndexes);
+            Assert.Empty(s.ServerGet("players/CAFE01/data/importlists/" + App.User.UUID).AsArray());
+            s.Phone.Tap("All lists");
+            Assert.True(s.Phone.WaitFor("- Public lists"));
+        }
+
+        [Fact]
+        public void J4_ImportLaterAsksAgain_NoDeclines()
+        {
+            using var s = new AppSession();
+            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            Assert.True(s.Phone.WaitFor("*Playlist*"));
+            s.Start();
+            s.Phone.Answer("No");
+            s.Phone.Tap("Cafe Quano");
+            Assert.True(s.Phone.WaitFor("*Playlist*"));
+            Assert.Contains("sheet: 1 lists are ready to import. Import them now? [Yes/No/Later] -> No", s.Phone.Lines);
+            Assert.Empty(s.ServerGet("players/CAFE01/data/importlists/" + App.User.UUID).AsArray());
+            Assert.Null(Get(s, () => App.BellaNor.Database.GetFavoriteList("Mixtape from the bar")));
+        }
+
+        [Fact]
+        public void J4_OfflinePlayerGetsAllListsOnly_RadioPlayerSettingsAlone()
+        {
+            using var s = new AppSession();
+            Add(s, "RADIO03", "Radio Ria");
+            Pick(s, "HALL04", "Hall Zuid");
+            Assert.True(s.Phone.WaitFor("tabs: *All lists*" + Environment.NewLine));
+            Assert.Contains("alert: Notice | This player is offline. [OK]", s.Phone.Lines);
+            s.Phone.Run(() => ((App)s.Phone.App).ResetToPlayers());
+            Assert.True(s.Phone.WaitFor("- Radio Ria"));
+            s.Phone.Tap("Radio Ria");
+            var settingsAlone = string.Join(Environment.NewLine, "== Settings ==", "toolbar: Close", "Player");
+            Assert.True(Until(() => s.Phone.Screen().StartsWith(settingsAlone)), s.Phone.Screen());
+        }
+
+        [Fact]
+        public void J5_ProgramLists_SubLists_AddAndReplace()
+        {
+            using var s = new AppSession();
+            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            s.Phone.Tap("Program lists");
+            Assert.True(s.Phone.WaitFor("- Evening"));
+            s.Phone.Tap("Morning");
+            s.Phone.Tap("Weekend");
+            s.Phone.Answer("Add to playlist");
+            s.Phone.Tap("Brunch");
+            Assert.True(Until(() => Queue(s) == "104,106,108,112,105,107,110"));
+            s.Phone.Back();
+            s.Phone.Back();
+            s.Phone.Tap("Evening");
+            s.Phone.Answer("Replace playlist");
+            s.Phone.Tap("Dinner");
+            Assert.True(Until(() => Queue(s) == "102,105,110"));
+            IEnumerable<JsonNode> All(JsonNode a) => a.AsArray().SelectMany(n => All(n["SubItems"]).Prepend(n));
+            Assert.Equal(new[] { "dinner" }, All(s.ServerGet("players/CAFE01/data/proglists")).Where(n => (bool)n["Color"]).Select(n => (string)n["LoadName"]));
+        }
+
+        [Fact]
+        public void J6_PlaylistTab_EditsControlsVolumeRequests()
+        {
+            using var s = new AppSession();
+            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            Assert.True(s.Phone.WaitFor("Queued | Live at the Harbour"));
+            void Act(string title, string action, string queue)
+            {
+                s.Phone.Answer(action);
+                s.Phone.Tap(title);
+                Assert.True(Until(() => Queue(s) == queue), action + ": " + Queue(s));
+            }
+            Act("Lights Out", "Move up", "104,108,106,112");
+            Act("Lights Out", "Move down", "104,106,108,112");
+            Act("Live at the Harbour", "Play next", "104,112,106,108");
+            Act("Northbound", "Delete", "104,112,108");
+            foreach (var (button, state) in new[] { ("Pause", "Paused"), ("Stop", "Stopped"), ("Play", "Playing") })
+            {
+                s.Phone.Tap(button);
+                Assert.True(Until(() => Setting(s, "state") == state), button);
+            }
+            s.Phone.Tap("Next");
+            Assert.True(Until(() => Queue(s) == "112,108"));
+            s.Phone.Type("slVolume", "70");
+            Assert.True(Until(() => Setting(s, "volume") == "70"));
+            Assert.Equal((105, 109), s.Phone.Run(() => (Requests.RequestList.Single().SongId, Requests.RequestQueueList.Single().SongId)));
+        }
+
+        [Fact]
+        public void J14_SoundEffects()
+        {
+            using var s = new AppSession();
+            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            s.Phone.Tap("Sound effects");
+            Assert.True(s.Phone.WaitFor("- Drums"));
+            s.Phone.Tap("Horns");
+            s.Phone.Tap("Air horn");
+            Assert.Contains("toast: Playing Air horn", s.Phone.Lines);
+            Assert.True(Until(() => Setting(s, "soundeffect") == "airhorn"));
+        }
+    }
+}
