@@ -251,8 +251,11 @@ namespace QuanoRia
                     return;
 
                 List<string> songList = _mainFavoriteList.SongIndexes.Split(',').ToList();
-                // Removes only the first occurrence of the id.
-                songList.Remove(soundTrack.Id.ToString());
+                // On list 1 the tapped row's own entry goes; elsewhere the first occurrence of the id.
+                if (_favoriteList.Id.Equals(1))
+                    songList.RemoveAt(_soundTracks.IndexOf(soundTrack));
+                else
+                    songList.Remove(soundTrack.Id.ToString());
                 _mainFavoriteList.SongIndexes = String.Join(",", songList);
 
                 VellelorHelpers.SubtractSoundTrackPlayTimeToList(_mainFavoriteList, soundTrack);

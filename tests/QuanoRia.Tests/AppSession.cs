@@ -52,11 +52,13 @@ namespace QuanoRia.Tests
             Phone.Tap("Add a player");
         }
 
-        /// <summary>Adds a player and picks it, answering the import sheet if one is offered.</summary>
-        public void Pick(string code, string name, string importAnswer = "Later")
+        /// <summary>Adds a player and picks it once its row shows, answering the import sheet if one is offered.</summary>
+        public void Pick(string code = "CAFE01", string name = "Cafe Quano", string importAnswer = "Later")
         {
             AddPlayer(code);
-            Phone.Answer(importAnswer);
+            Assert.True(Phone.WaitFor("- " + name));
+            if (importAnswer != null)
+                Phone.Answer(importAnswer);
             Phone.Tap(name);
             Phone.Settle();
         }

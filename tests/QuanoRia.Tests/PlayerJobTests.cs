@@ -28,14 +28,6 @@ namespace QuanoRia.Tests
             Assert.True(s.Phone.WaitFor("- " + name));
         }
 
-        static void Pick(AppSession s, string code, string name, string importAnswer = null)
-        {
-            Add(s, code, name);
-            if (importAnswer != null)
-                s.Phone.Answer(importAnswer);
-            s.Phone.Tap(name);
-        }
-
         internal static T Get<T>(AppSession s, Func<Task<T>> call) => s.Phone.Run(call).Result;
 
         static JsonNode Status(AppSession s) => s.ServerGet("players/CAFE01/data/status");
@@ -76,7 +68,7 @@ namespace QuanoRia.Tests
         public void J4_PickPlayer_ImportYes_ShowsTabs()
         {
             using var s = new AppSession();
-            Pick(s, "CAFE01", "Cafe Quano", "Yes");
+            s.Pick(importAnswer: "Yes");
             Assert.True(s.Phone.WaitFor("tabs: Program lists | All lists | *Playlist* | Requests | Add media"));
             Assert.Equal(VellelorConstants.AppVersion, Setting(s, "appversion"));
             Assert.True(File.Exists(Path.Combine(s.DataDir, "soundtracks_NL.db3")));
@@ -92,7 +84,7 @@ namespace QuanoRia.Tests
         public void J4_ImportLaterAsksAgain_NoDeclines()
         {
             using var s = new AppSession();
-            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            s.Pick();
             Assert.True(s.Phone.WaitFor("*Playlist*"));
             s.Start();
             s.Phone.Answer("No");
@@ -108,7 +100,7 @@ namespace QuanoRia.Tests
         {
             using var s = new AppSession();
             Add(s, "RADIO03", "Radio Ria");
-            Pick(s, "HALL04", "Hall Zuid");
+            s.Pick("HALL04", "Hall Zuid", null);
             Assert.True(s.Phone.WaitFor("tabs: *All lists*" + Environment.NewLine));
             Assert.Contains("alert: Notice | This player is offline. [OK]", s.Phone.Lines);
             s.Phone.Run(() => ((App)s.Phone.App).ResetToPlayers());
@@ -122,7 +114,7 @@ namespace QuanoRia.Tests
         public void J5_ProgramLists_SubLists_AddAndReplace()
         {
             using var s = new AppSession();
-            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            s.Pick();
             s.Phone.Tap("Program lists");
             Assert.True(s.Phone.WaitFor("- Evening"));
             s.Phone.Tap("Morning");
@@ -144,7 +136,7 @@ namespace QuanoRia.Tests
         public void J6_PlaylistTab_EditsControlsVolumeRequests()
         {
             using var s = new AppSession();
-            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            s.Pick();
             Assert.True(s.Phone.WaitFor("Queued | Live at the Harbour"));
             void Act(string title, string action, string queue)
             {
@@ -172,7 +164,7 @@ namespace QuanoRia.Tests
         public void J14_SoundEffects()
         {
             using var s = new AppSession();
-            Pick(s, "CAFE01", "Cafe Quano", "Later");
+            s.Pick();
             s.Phone.Tap("Sound effects");
             Assert.True(s.Phone.WaitFor("- Drums"));
             s.Phone.Tap("Horns");

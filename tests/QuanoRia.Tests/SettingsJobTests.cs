@@ -23,7 +23,7 @@ namespace QuanoRia.Tests
 
         internal static void OpenSettings(AppSession s)
         {
-            s.Pick("CAFE01", "Cafe Quano");
+            s.Pick();
             s.Phone.Tap("Menu");
             s.Phone.Tap("Settings");
         }
@@ -97,7 +97,7 @@ namespace QuanoRia.Tests
         public void J15_MenuLeadsToAboutAndBackToPlayersWhichStopsTheTimers_TabBackAsksToExit()
         {
             using var s = new AppSession();
-            s.Pick("CAFE01", "Cafe Quano");
+            s.Pick();
             var p = s.Phone;
             p.Answer("No");
             p.Back();
@@ -135,7 +135,7 @@ namespace QuanoRia.Tests
         public void J18_DatabaseNamesAndVersionLastAcrossRestarts()
         {
             using var s = new AppSession();
-            s.Pick("CAFE01", "Cafe Quano");
+            s.Pick();
             s.Start();
             s.AddPlayer("BAR02_P1234");
             s.Phone.Tap("Bar Noord");
