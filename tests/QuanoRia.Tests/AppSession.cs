@@ -52,15 +52,37 @@ namespace QuanoRia.Tests
             Phone.Tap("Add a player");
         }
 
-        /// <summary>Adds a player and picks it once its row shows, answering the import sheet if one is offered.</summary>
-        public void Pick(string code = "CAFE01", string name = "Cafe Quano", string importAnswer = "Later")
+        /// <summary>Adds a player and waits for its row: a refresh still running could drop a player added meanwhile.</summary>
+        public void Add(string code, string name)
         {
             AddPlayer(code);
             Assert.True(Phone.WaitFor("- " + name));
+        }
+
+        /// <summary>Adds a player and picks it once its row shows, answering the import sheet if one is offered.</summary>
+        public void Pick(string code = "CAFE01", string name = "Cafe Quano", string importAnswer = "Later")
+        {
+            Add(code, name);
             if (importAnswer != null)
                 Phone.Answer(importAnswer);
             Phone.Tap(name);
             Phone.Settle();
+        }
+
+        /// <summary>CAFE01's status on the server.</summary>
+        public JsonNode Status() => ServerGet("players/CAFE01/data/status");
+
+        /// <summary>The server's playlist ids for CAFE01 not played yet.</summary>
+        public string Queue() =>
+            string.Join(",", Status()["playlist"].AsArray().Where(t => (int)t["statusid"] != 0).Select(t => (int)t["id"]));
+
+        /// <summary>Waits up to 10 s for the condition; false when it never held.</summary>
+        public static bool Until(Func<bool> done)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(10); !done(); System.Threading.Thread.Sleep(50))
+                if (DateTime.UtcNow > end)
+                    return false;
+            return true;
         }
 
         /// <summary>What the server holds for a player, read over its own HTTP API.</summary>

@@ -22,17 +22,12 @@ namespace QuanoRia.Tests
         internal static FavoriteList Stored(object key) => key is int id
             ? App.BellaNor.Database.GetFavoriteList(id).Result : App.BellaNor.Database.GetFavoriteList((string)key).Result;
 
-        // Asserts the value becomes the one wanted within 5 s.
+        // Asserts the value becomes the one wanted.
         internal static void Is<T>(T want, Func<T> get)
         {
-            var value = get();
-            for (var i = 0; i < 100 && !Equals(value, want); i++, value = get())
-                Thread.Sleep(50);
-            Assert.Equal(want, value);
+            AppSession.Until(() => Equals(get(), want));
+            Assert.Equal(want, get());
         }
-
-        static string Queued(AppSession s) => string.Join(",", s.ServerGet("players/CAFE01/data/status")["playlist"].AsArray()
-            .Where(t => (string)t["status"] != "Played").Select(t => (int)t["id"]));
 
         static void Upload(AppSession s)
         {
@@ -63,8 +58,8 @@ namespace QuanoRia.Tests
             s.Phone.Tap("Glass Rivers");
             s.Phone.Answer("Decline");
             s.Phone.Tap("Duizend Keer");
-            Is("[]", () => s.ServerGet("players/CAFE01/data/status")["requests"].ToJsonString());
-            Assert.Equal("104,106,108,112,105", Queued(s));
+            Is("[]", () => s.Status()["requests"].ToJsonString());
+            Assert.Equal("104,106,108,112,105", s.Queue());
         }
 
         [Fact]
@@ -92,7 +87,7 @@ namespace QuanoRia.Tests
             Is("101", () => Stored(1).SongIndexes);
             Assert.Equal("107", Stored("Mix").SongIndexes);
             Assert.Equal("101,104,107,111", Stored("Vrijdag hits").SongIndexes);
-            Is("104,111,106,108,112", () => Queued(s));
+            Is("104,111,106,108,112", () => s.Queue());
         }
 
         [Fact]
@@ -122,7 +117,7 @@ namespace QuanoRia.Tests
             Assert.Null(Stored("Mixtape from the bar"));
             Is(null, () => Stored("Copy"));
             Assert.Contains("\"Name\":\"Tape\"", s.ServerGet("players/CAFE01/data/proglists").ToJsonString());
-            Is("101,105,110", () => Queued(s));
+            Is("101,105,110", () => s.Queue());
         }
 
         [Fact]
@@ -147,7 +142,7 @@ namespace QuanoRia.Tests
             Assert.True(s.Phone.WaitFor($"playing {s.Url}preview/112?type=0"));
             Is("108", () => Stored(1).SongIndexes);
             Assert.Equal("104", Stored("Mix").SongIndexes);
-            Is("104,112,106,108,112", () => Queued(s));
+            Is("104,112,106,108,112", () => s.Queue());
         }
 
         [Fact]
@@ -156,7 +151,7 @@ namespace QuanoRia.Tests
             using var s = new AppSession();
             s.Pick();
             Upload(s);
-            var status = s.ServerGet("players/CAFE01/data/status");
+            var status = s.Status();
             Assert.Equal("[\"CAFE01_1.jpg\"]", status["media"].ToJsonString());
             Assert.Contains(status["playlist"].AsArray(), t => (string)t["title"] == "CAFE01_1.jpg");
             MediaPicker.IsCaptureSupported = false;

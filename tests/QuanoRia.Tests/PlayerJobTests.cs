@@ -13,37 +13,16 @@ namespace QuanoRia.Tests
 {
     public class PlayerJobTests
     {
-        internal static bool Until(Func<bool> done)
-        {
-            for (var end = DateTime.UtcNow.AddSeconds(10); !done(); Thread.Sleep(50))
-                if (DateTime.UtcNow > end)
-                    return false;
-            return true;
-        }
-
-        // Waits for the new row: a refresh still running could drop a player added meanwhile.
-        internal static void Add(AppSession s, string code, string name)
-        {
-            s.AddPlayer(code);
-            Assert.True(s.Phone.WaitFor("- " + name));
-        }
-
         internal static T Get<T>(AppSession s, Func<Task<T>> call) => s.Phone.Run(call).Result;
 
-        static JsonNode Status(AppSession s) => s.ServerGet("players/CAFE01/data/status");
-
-        // The server's playlist ids not played yet.
-        static string Queue(AppSession s) =>
-            string.Join(",", Status(s)["playlist"].AsArray().Where(t => (int)t["statusid"] != 0).Select(t => (int)t["id"]));
-
-        static string Setting(AppSession s, string key) => Status(s)["settings"][key].ToString();
+        static string Setting(AppSession s, string key) => s.Status()["settings"][key].ToString();
 
         [Fact]
         public void J2_AddPlayerWithAndWithoutPincode_WrongCodeAlerts()
         {
             using var s = new AppSession();
-            Add(s, "BAR02_P1234", "Bar Noord");
-            Add(s, "CAFE01", "Cafe Quano");
+            s.Add("BAR02_P1234", "Bar Noord");
+            s.Add("CAFE01", "Cafe Quano");
             Assert.Contains("- Bar Noord", s.Phone.Screen());
             s.AddPlayer("NOPE99");
             Assert.Contains("alert: Player not added | The player could not be added. Check the code and try again. [OK]", s.Phone.Lines);
@@ -53,13 +32,13 @@ namespace QuanoRia.Tests
         public void J3_DeletePlayer()
         {
             using var s = new AppSession();
-            Add(s, "CAFE01", "Cafe Quano");
+            s.Add("CAFE01", "Cafe Quano");
             s.Phone.Answer("No");
             s.Phone.Tap("Delete", "Cafe Quano");
             Assert.Contains("- Cafe Quano", s.Phone.Screen());
             s.Phone.Answer("Yes");
             s.Phone.Tap("Delete", "Cafe Quano");
-            Assert.True(Until(() => !s.Phone.Screen().Contains("Cafe Quano")));
+            Assert.True(AppSession.Until(() => !s.Phone.Screen().Contains("Cafe Quano")));
             s.Start();
             Assert.DoesNotContain("Cafe Quano", s.Phone.Screen());
         }
@@ -99,7 +78,7 @@ namespace QuanoRia.Tests
         public void J4_OfflinePlayerGetsAllListsOnly_RadioPlayerSettingsAlone()
         {
             using var s = new AppSession();
-            Add(s, "RADIO03", "Radio Ria");
+            s.Add("RADIO03", "Radio Ria");
             s.Pick("HALL04", "Hall Zuid", null);
             Assert.True(s.Phone.WaitFor("tabs: *All lists*" + Environment.NewLine));
             Assert.Contains("alert: Notice | This player is offline. [OK]", s.Phone.Lines);
@@ -107,7 +86,7 @@ namespace QuanoRia.Tests
             Assert.True(s.Phone.WaitFor("- Radio Ria"));
             s.Phone.Tap("Radio Ria");
             var settingsAlone = string.Join(Environment.NewLine, "== Settings ==", "toolbar: Close", "Player");
-            Assert.True(Until(() => s.Phone.Screen().StartsWith(settingsAlone)), s.Phone.Screen());
+            Assert.True(AppSession.Until(() => s.Phone.Screen().StartsWith(settingsAlone)), s.Phone.Screen());
         }
 
         [Fact]
@@ -121,13 +100,13 @@ namespace QuanoRia.Tests
             s.Phone.Tap("Weekend");
             s.Phone.Answer("Add to playlist");
             s.Phone.Tap("Brunch");
-            Assert.True(Until(() => Queue(s) == "104,106,108,112,105,107,110"));
+            Assert.True(AppSession.Until(() => s.Queue() == "104,106,108,112,105,107,110"));
             s.Phone.Back();
             s.Phone.Back();
             s.Phone.Tap("Evening");
             s.Phone.Answer("Replace playlist");
             s.Phone.Tap("Dinner");
-            Assert.True(Until(() => Queue(s) == "102,105,110"));
+            Assert.True(AppSession.Until(() => s.Queue() == "102,105,110"));
             IEnumerable<JsonNode> All(JsonNode a) => a.AsArray().SelectMany(n => All(n["SubItems"]).Prepend(n));
             Assert.Equal(new[] { "dinner" }, All(s.ServerGet("players/CAFE01/data/proglists")).Where(n => (bool)n["Color"]).Select(n => (string)n["LoadName"]));
         }
@@ -142,7 +121,7 @@ namespace QuanoRia.Tests
             {
                 s.Phone.Answer(action);
                 s.Phone.Tap(title);
-                Assert.True(Until(() => Queue(s) == queue), action + ": " + Queue(s));
+                Assert.True(AppSession.Until(() => s.Queue() == queue), action + ": " + s.Queue());
             }
             Act("Lights Out", "Move up", "104,108,106,112");
             Act("Lights Out", "Move down", "104,106,108,112");
@@ -151,12 +130,12 @@ namespace QuanoRia.Tests
             foreach (var (button, state) in new[] { ("Pause", "Paused"), ("Stop", "Stopped"), ("Play", "Playing") })
             {
                 s.Phone.Tap(button);
-                Assert.True(Until(() => Setting(s, "state") == state), button);
+                Assert.True(AppSession.Until(() => Setting(s, "state") == state), button);
             }
             s.Phone.Tap("Next");
-            Assert.True(Until(() => Queue(s) == "112,108"));
+            Assert.True(AppSession.Until(() => s.Queue() == "112,108"));
             s.Phone.Type("slVolume", "70");
-            Assert.True(Until(() => Setting(s, "volume") == "70"));
+            Assert.True(AppSession.Until(() => Setting(s, "volume") == "70"));
             Assert.Equal((105, 109), s.Phone.Run(() => (Requests.RequestList.Single().SongId, Requests.RequestQueueList.Single().SongId)));
         }
 
@@ -170,7 +149,7 @@ namespace QuanoRia.Tests
             s.Phone.Tap("Horns");
             s.Phone.Tap("Air horn");
             Assert.Contains("toast: Playing Air horn", s.Phone.Lines);
-            Assert.True(Until(() => Setting(s, "soundeffect") == "airhorn"));
+            Assert.True(AppSession.Until(() => Setting(s, "soundeffect") == "airhorn"));
         }
     }
 }

@@ -118,8 +118,8 @@ namespace QuanoRia.Tests
         public void PlayerJsonMissingAKey_DropsThatPlayerOnRefresh()
         {
             using var s = new AppSession();
-            Add(s, "BAR02_P1234", "Bar Noord");
-            Add(s, "CAFE01", "Cafe Quano");
+            s.Add("BAR02_P1234", "Bar Noord");
+            s.Add("CAFE01", "Cafe Quano");
             string Without(string body, string key)
             {
                 var json = JsonNode.Parse(body);
@@ -129,7 +129,7 @@ namespace QuanoRia.Tests
             Intercept(s, (path, body) => path == "/players/CAFE01/data/" + App.User.UUID ? Without(body, "volume")
                 : path == "/players/BAR02_P/data/" + App.User.UUID ? Without(body, "location") : body);
             s.Phone.Refresh();
-            Assert.True(Until(() => !s.Phone.Screen().Contains("Cafe Quano")));
+            Assert.True(AppSession.Until(() => !s.Phone.Screen().Contains("Cafe Quano")));
             var stored = Get(s, () => App.BellaNor.Database.GetPlayers()).Single();
             Assert.Equal(("BAR02_P", null), (stored.PlayerId, stored.Location));
             // The current player is kept when its refresh fails.

@@ -56,7 +56,7 @@ namespace QuanoRia.Tests
             Assert.Equal("5", (string)Item(s, "CAFE01", "maxrequests")["ValueType3"]);
             Assert.Equal(1, (int)Item(s, "CAFE01", "genres")["ValueType8"]["Rock"]);
             Assert.Equal(55, (int)Item(s, "CAFE01", "volume")["ValueType2"]);
-            Assert.Equal("Played", (string)s.ServerGet("players/CAFE01/data/status")["playlist"][0]["status"]);
+            Assert.Equal("Played", (string)s.Status()["playlist"][0]["status"]);
 
             // Close puts the edited menu back into the current player and leaves the settings.
             var kept = p.Run(() => App.BellaNor.CurrentPlayer.GetMenuItems());
