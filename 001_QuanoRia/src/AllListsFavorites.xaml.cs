@@ -136,6 +136,7 @@ namespace QuanoRia
 
                 string name = String.IsNullOrWhiteSpace(result.Value) ? _favoriteList.Name : result.Value;
 
+                string oldName = _favoriteList.Name;
                 _favoriteList.Name = name;
                 if (await App.BellaNor.Database.UpdateFavoriteList(_favoriteList))
                 {
@@ -143,7 +144,10 @@ namespace QuanoRia
                     await Navigation.PopAsync();
                 }
                 else
+                {
+                    _favoriteList.Name = oldName;
                     UserDialogs.Instance.Toast(String.Format(AppResources.CouldNotRenameToList, name));
+                }
             }
             else if (ret.Equals(AppResources.SendtoPlayer))
             {

@@ -78,6 +78,10 @@ namespace QuanoRia
             var playlist = await App.BellaNor.Playlist.GetPlaylist();
             Requests.RequestList = playlist.Item1.Item1;
             Requests.RequestQueueList = playlist.Item1.Item2;
+            // The request groups are handed on for every online player; the rows only when shown.
+            if (!App.BellaNor.CurrentPlayer.ShowPlaylist)
+                return;
+
             lvPlaylist.ItemsSource = playlist.Item2;
 
             var volume = App.BellaNor.CurrentPlayer.Volume;
@@ -151,9 +155,6 @@ namespace QuanoRia
         protected override void OnAppearing()
         {
             base.OnAppearing();
-
-            if (!App.BellaNor.CurrentPlayer.ShowPlaylist)
-                return;
 
             LoadData();
 

@@ -101,10 +101,13 @@ namespace QuanoRia.Tests
         public void Dispose()
         {
             Phone?.Settle();
+            var errors = Phone?.Errors ?? new Exception[0];
             Phone?.Dispose();
             _client?.Dispose();
             Server.StopAsync().Wait();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
+            // A crash on the main thread fails the test.
+            Assert.Empty(errors);
         }
     }
 }

@@ -60,6 +60,16 @@ namespace QuanoRia.Tests
             s.Phone.Tap("Duizend Keer");
             Is("[]", () => s.Status()["requests"].ToJsonString());
             Assert.Equal("104,106,108,112,105", s.Queue());
+            // A player whose playlist is hidden lists its own requests.
+            s.Phone.Run(() => ((App)s.Phone.App).ResetToPlayers());
+            s.Phone.Settle();
+            s.Pick("LOUNGE05", "Lounge West", null);
+            s.Phone.Tap("Requests");
+            Assert.True(AppSession.Until(() => s.Phone.Lines.Count(l => l.StartsWith("alert: Requests |")) == 2));
+            Assert.True(s.Phone.WaitFor("Satellite Heart"));
+            s.Phone.Answer("Accept");
+            s.Phone.Tap("Satellite Heart");
+            Is("102,107,111", () => string.Join(",", s.ServerGet("players/LOUNGE05/data/status")["playlist"].AsArray().Select(t => (int)t["id"])));
         }
 
         [Fact]
@@ -107,17 +117,30 @@ namespace QuanoRia.Tests
                 s.Phone.Answer(answer);
                 s.Phone.Tap("List options");
             }
+            Assert.True(s.Phone.WaitFor("Mixtape from the bar"));
+            s.Phone.Tap("Mixtape from the bar");
+            Assert.True(s.Phone.WaitFor("Glass Rivers"));
+            s.Phone.Answer("Copy");
+            s.Phone.Tap("listview_options.png", "Glass Rivers");
+            Is("101,105,110,105", () => Stored("Mixtape from the bar").SongIndexes);
+            s.Phone.Back();
             Option("Mixtape from the bar", "Copy list", "Copy");
+            Is(Stored("Mixtape from the bar").PlayTime, () => Stored("Copy")?.PlayTime);
             Option("Mixtape from the bar", "Rename list", "Tape");
-            Option("Tape", "Send to player", "Yes");
+            // A rename to a taken name fails, and the list is sent under its own name.
+            Option("Tape", "Rename list", "Copy");
+            Assert.True(s.Phone.WaitFor("toast: Could not rename the list to Copy"));
+            s.Phone.Answer("Send to player");
+            s.Phone.Answer("Yes");
+            s.Phone.Tap("List options");
             Option("Tape", "Load to player", "Replace playlist");
             s.Phone.Back();
             Option("Copy", "Delete list", "Yes");
-            Assert.Equal("101,105,110", Stored("Tape").SongIndexes);
+            Assert.Equal("101,105,110,105", Stored("Tape").SongIndexes);
             Assert.Null(Stored("Mixtape from the bar"));
             Is(null, () => Stored("Copy"));
             Assert.Contains("\"Name\":\"Tape\"", s.ServerGet("players/CAFE01/data/proglists").ToJsonString());
-            Is("101,105,110", () => s.Queue());
+            Is("101,105,110,105", () => s.Queue());
         }
 
         [Fact]

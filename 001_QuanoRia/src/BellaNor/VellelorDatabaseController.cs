@@ -119,8 +119,8 @@ namespace BellaNor
         }
 
         /// <summary>
-        /// The tracks behind the ids (ids that are no number are skipped), in the ids' order unless
-        /// inIdOrder is false.
+        /// The tracks behind the ids (ids that are no number are skipped): in the ids' order one for
+        /// each id, repeats included, or each track once, unordered, when inIdOrder is false.
         /// </summary>
         public Task<List<SoundTrack>> GetSoundTracks(List<string> ids, bool inIdOrder = true) => Try(async () =>
         {
@@ -133,7 +133,7 @@ namespace BellaNor
             }
 
             var tracks = await catalogue.Table<SoundTrack>().Where(x => idList.Contains(x.Id)).ToListAsync();
-            return inIdOrder ? tracks.OrderBy(x => idList.IndexOf(x.Id)).ToList() : tracks;
+            return inIdOrder ? idList.SelectMany(id => tracks.Where(x => x.Id == id)).ToList() : tracks;
         });
 
         /// <summary>
