@@ -5,8 +5,7 @@ namespace Android.OS
     {
         P = 28,
         Q = 29,
-        R = 30,
-        S = 31
+        R = 30
     }
 
     public class Build

@@ -27,102 +27,120 @@ namespace MusicServer
 
         static WebApplication Build(string[] args, bool quiet = false)
         {
-            var b = WebApplication.CreateBuilder(args);
-            if (quiet) b.Logging.ClearProviders();
-            var app = b.Build();
-            var s = new State(JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))));
+            var builder = WebApplication.CreateBuilder(args);
+            if (quiet)
+                builder.Logging.ClearProviders();
+            var app = builder.Build();
+            var state = new State(JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))));
             var gate = new SemaphoreSlim(1);
 
-            app.Use(async (ctx, next) =>
+            app.Use(async (context, next) =>
             {
-                var path = ctx.Request.Path.Value;
-                var cookies = $"{ctx.Request.Headers.Cookie};{ctx.Request.Headers["Set-Cookie"]}";
-                if (path != "/user/login" && !path.StartsWith("/preview/") && !s.Sessions.Any(x => cookies.Contains("qsession=" + x)))
+                var path = context.Request.Path.Value;
+                var cookies = $"{context.Request.Headers.Cookie};{context.Request.Headers["Set-Cookie"]}";
+                if (path != "/user/login" && !path.StartsWith("/preview/") && !state.Sessions.Any(x => cookies.Contains("qsession=" + x)))
                 {
-                    ctx.Response.StatusCode = 401;
+                    context.Response.StatusCode = 401;
                     return;
                 }
                 await gate.WaitAsync();
-                try { await next(); } finally { gate.Release(); }
+                try
+                {
+                    await next();
+                }
+                finally
+                {
+                    gate.Release();
+                }
             });
 
-            app.MapPost("user/login", async (HttpContext ctx) =>
+            app.MapPost("user/login", async (HttpContext context) =>
             {
-                var f = await ctx.Request.ReadFormAsync();
-                if (f["u"] != (string)s.Seed["account"]["u"] || f["p"] != (string)s.Seed["account"]["p"])
+                var form = await context.Request.ReadFormAsync();
+                if (form["u"] != (string)state.Seed["account"]["u"] || form["p"] != (string)state.Seed["account"]["p"])
                     return Results.Text("Login failed", statusCode: 401);
-                var id = Guid.NewGuid().ToString("N");
-                s.Sessions.Add(id);
-                ctx.Response.Cookies.Append("qsession", id);
+                var session = Guid.NewGuid().ToString("N");
+                state.Sessions.Add(session);
+                context.Response.Cookies.Append("qsession", session);
                 return Results.Text("Login successful");
             });
 
-            app.MapPut("players/{id}/userdata", async (string id, HttpRequest rq) =>
+            app.MapPut("players/{id}/userdata", async (string id, HttpRequest request) =>
             {
-                var f = await rq.ReadFormAsync();
-                if (!s.Players.TryGetValue(id, out var p)) return Results.NotFound();
-                string type = f["type"], sender = f["senderid"];
+                var form = await request.ReadFormAsync();
+                if (!state.Players.TryGetValue(id, out var player))
+                    return Results.NotFound();
+                string type = form["type"], sender = form["senderid"];
                 if (type == "add_unit")
                 {
-                    if (p.Pin != "" && f["pincode"] != p.Pin) return Results.StatusCode(403);
-                    p.Linked.Add(sender);
+                    if (player.Pin != "" && form["pincode"] != player.Pin)
+                        return Results.StatusCode(403);
+                    player.Linked.Add(sender);
                     return Results.Text("OK");
                 }
-                if (!p.Linked.Contains(sender)) return Results.StatusCode(403);
-                if (!s.Command(p, type, f)) return Results.BadRequest();
-                p.Fix();
+                if (!player.Linked.Contains(sender))
+                    return Results.StatusCode(403);
+                if (!state.Command(player, type, form))
+                    return Results.BadRequest();
+                player.Fix();
                 return Results.Text("OK");
             });
 
-            app.MapGet("players/{id}/data/{deviceId}", (string id, string deviceId, HttpContext ctx) =>
-                Answer(s, id, p =>
+            app.MapGet("players/{id}/data/{deviceId}", (string id, string deviceId, HttpContext context) =>
+                Answer(state, id, player =>
                 {
-                    if (!p.Linked.Contains(deviceId)) return null;
-                    var info = (JsonObject)p.Info.DeepClone();
-                    var root = $"http://{ctx.Connection.LocalIpAddress}:{ctx.Connection.LocalPort}/";
+                    if (!player.Linked.Contains(deviceId))
+                        return null;
+                    var info = (JsonObject)player.Info.DeepClone();
+                    var root = $"http://{context.Connection.LocalIpAddress}:{context.Connection.LocalPort}/";
                     info["mediapath"] = root + $"players/{id}/media";
                     info["previewlocation"] = root + "preview/";
-                    return new JsonObject { ["UserInformation"] = info, ["POPUP"] = s.Seed["popup"].DeepClone(), ["Menu"] = p.Menu.DeepClone() };
+                    return new JsonObject { ["UserInformation"] = info, ["POPUP"] = state.Seed["popup"].DeepClone(), ["Menu"] = player.Menu.DeepClone() };
                 }));
-            app.MapGet("players/{id}/data/status", (string id) => Answer(s, id, p => p.Status()));
-            app.MapGet("players/{id}/data/soundeffects", (string id) => Answer(s, id, p => s.Seed["soundeffects"].DeepClone()));
-            app.MapGet("players/{id}/data/proglists", (string id) => Answer(s, id, p => p.Progs.DeepClone()));
-            app.MapGet("players/{id}/data/publiclists/{uuid}", (string id, string uuid) => Answer(s, id, p =>
-                new JsonArray(Top("Publieke lijsten", "Public lists", "public",
-                    s.Seed["regions"][p.Region]["public"].AsArray().Select(l => G((string)l[0], (string)l[0], l[1].AsArray().Select(x => (int)x)))))));
+            app.MapGet("players/{id}/data/status", (string id) => Answer(state, id, player => player.Status()));
+            app.MapGet("players/{id}/data/soundeffects", (string id) => Answer(state, id, player => state.Seed["soundeffects"].DeepClone()));
+            app.MapGet("players/{id}/data/proglists", (string id) => Answer(state, id, player => player.Progs.DeepClone()));
+            app.MapGet("players/{id}/data/publiclists/{uuid}", (string id, string uuid) => Answer(state, id, player =>
+                new JsonArray(Top("Publieke lijsten", "Public lists", "public", state.Seed["regions"][player.Region]["public"].AsArray()
+                    .Select(x => Group((string)x[0], (string)x[0], x[1].AsArray().Select(songId => (int)songId)))))));
             app.MapGet("players/{id}/data/importlists/{uuid}", (string id, string uuid) =>
-                Answer(s, id, p => p.ImportsDone.Contains(uuid) ? new JsonArray() : p.Imports.DeepClone()));
+                Answer(state, id, player => player.ImportsDone.Contains(uuid) ? new JsonArray() : player.Imports.DeepClone()));
 
-            app.MapPost("players/{id}/media", async (string id, HttpRequest rq) =>
+            app.MapPost("players/{id}/media", async (string id, HttpRequest request) =>
             {
-                if (!s.Players.TryGetValue(id, out var p)) return Results.NotFound();
-                if (!(bool)p.Info["uploadmedia"]) return Results.StatusCode(403);
-                var ms = new MemoryStream();
-                await rq.Body.CopyToAsync(ms);
-                if (ms.Length == 0) return Results.BadRequest();
-                var name = $"{id}_{p.Media.Count + 1}.jpg";
-                p.Media[name] = ms.ToArray();
+                if (!state.Players.TryGetValue(id, out var player))
+                    return Results.NotFound();
+                if (!(bool)player.Info["uploadmedia"])
+                    return Results.StatusCode(403);
+                var body = new MemoryStream();
+                await request.Body.CopyToAsync(body);
+                if (body.Length == 0)
+                    return Results.BadRequest();
+                var name = $"{id}_{player.Media.Count + 1}.jpg";
+                player.Media[name] = body.ToArray();
                 return Results.Text(name);
             });
 
             app.MapGet("database/{region}", (string region) =>
             {
-                if (!s.Regions.Contains(region)) return Results.NotFound();
+                if (!state.Regions.Contains(region))
+                    return Results.NotFound();
                 var file = Path.GetTempFileName();
                 using (var db = new SQLiteConnection(file))
                 {
                     db.CreateTable<SoundTrack>();
                     db.CreateTable<Genre>();
-                    var tracks = s.Tracks.Values.Where(t => t.Region == region).ToList();
-                    db.InsertAll(tracks.Select(t => new SoundTrack
+                    var tracks = state.Tracks.Values.Where(x => x.Region == region).ToList();
+                    db.InsertAll(tracks.Select(x => new SoundTrack
                     {
-                        Id = t.Id, Title = t.Title, Artist = t.Artist, Time = t.Time, Genre = s.Genres[t.Genre], BPM = t.Bpm, Year = t.Year,
-                        Type = t.Type, SearchString = $"{t.Artist} {t.Title}".ToLowerInvariant(), RegionCode = region
+                        Id = x.Id, Title = x.Title, Artist = x.Artist, Time = x.Time, Genre = state.Genres[x.Genre], BPM = x.Bpm, Year = x.Year,
+                        Type = x.Type, SearchString = $"{x.Artist} {x.Title}".ToLowerInvariant(), RegionCode = region
                     }));
-                    db.InsertAll(tracks.GroupBy(t => t.Genre).Select(g => new Genre
+                    db.InsertAll(tracks.GroupBy(x => x.Genre).Select(genre => new Genre
                     {
-                        Id = g.Key, Title = s.Genres[g.Key], RegionCode = region, SongCount = g.Count(), SongIndexes = $"[{string.Join(",", g.Select(t => t.Id))}]",
-                        ContainsAudio = g.Any(t => t.Type == 0), ContainsVideo = g.Any(t => t.Type == 1), ContainsKaraoke = g.Any(t => t.Type == 2)
+                        Id = genre.Key, Title = state.Genres[genre.Key], RegionCode = region, SongCount = genre.Count(),
+                        SongIndexes = $"[{string.Join(",", genre.Select(x => x.Id))}]",
+                        ContainsAudio = genre.Any(x => x.Type == 0), ContainsVideo = genre.Any(x => x.Type == 1), ContainsKaraoke = genre.Any(x => x.Type == 2)
                     }));
                 }
                 var bytes = File.ReadAllBytes(file);
@@ -132,55 +150,58 @@ namespace MusicServer
 
             app.MapGet("database/{region}/lists", (string region) =>
             {
-                if (!s.Regions.Contains(region)) return Results.NotFound();
-                var tracks = s.Tracks.Values.Where(t => t.Region == region).OrderBy(t => t.Id).ToList();
+                if (!state.Regions.Contains(region))
+                    return Results.NotFound();
+                var tracks = state.Tracks.Values.Where(x => x.Region == region).OrderBy(x => x.Id).ToList();
                 string[] kinds = { "Audio", "Video", "Karaoke" };
                 return Json(new JsonArray(
-                    Top("Genres", "Genres", "genres", tracks.Select(t => t.Genre).Distinct().OrderBy(g => g).Select(g => G(s.Genres[g], s.Genres[g], db: g))),
+                    Top("Genres", "Genres", "genres", tracks.Select(x => x.Genre).Distinct().OrderBy(x => x).Select(x => Group(state.Genres[x], state.Genres[x], db: x))),
                     Top("Hitlijsten", "Charts", "charts",
-                        Enumerable.Range(0, 3).Select(k => G(kinds[k], kinds[k], tracks.Where(t => t.Type == k).Select(t => t.Id))).Append(
-                        G("Per decennium", "By decade", subs: tracks.GroupBy(t => t.Year / 10 * 10).OrderBy(d => d.Key)
-                            .Select(d => G($"Jaren {d.Key % 100:00}", $"{d.Key}s", d.Select(t => t.Id)))))),
+                        Enumerable.Range(0, 3).Select(kind => Group(kinds[kind], kinds[kind], tracks.Where(x => x.Type == kind).Select(x => x.Id))).Append(
+                        Group("Per decennium", "By decade", subs: tracks.GroupBy(x => x.Year / 10 * 10).OrderBy(x => x.Key)
+                            .Select(decade => Group($"Jaren {decade.Key % 100:00}", $"{decade.Key}s", decade.Select(x => x.Id)))))),
                     Top("Mijn lijsten", "My lists", "personal", new JsonObject[0])));
             });
 
             app.MapGet("preview/{id}", (int id, int? type) =>
             {
-                if (!s.Tracks.TryGetValue(id, out var t)) return Results.NotFound();
-                var kind = type ?? t.Type;
-                var text = $"{(kind == 0 ? "audio" : kind == 1 ? "video" : "karaoke")} preview of {t.Id}: {t.Artist} - {t.Title} ({t.Time})";
+                if (!state.Tracks.TryGetValue(id, out var track))
+                    return Results.NotFound();
+                var kind = type ?? track.Type;
+                var text = $"{(kind == 0 ? "audio" : kind == 1 ? "video" : "karaoke")} preview of {track.Id}: {track.Artist} - {track.Title} ({track.Time})";
                 return Results.Bytes(System.Text.Encoding.UTF8.GetBytes(text), kind == 0 ? "audio/mpeg" : "video/mp4");
             });
             return app;
         }
 
-        static IResult Json(JsonNode n) => Results.Text(n.ToJsonString(), "application/json");
+        static IResult Json(JsonNode node) => Results.Text(node.ToJsonString(), "application/json");
 
-        static IResult Answer(State s, string id, Func<Player, JsonNode> f)
+        static IResult Answer(State state, string id, Func<Player, JsonNode> answer)
         {
-            if (!s.Players.TryGetValue(id, out var p)) return Results.NotFound();
-            var n = f(p);
-            return n == null ? Results.StatusCode(403) : Json(n);
+            if (!state.Players.TryGetValue(id, out var player))
+                return Results.NotFound();
+            var node = answer(player);
+            return node == null ? Results.StatusCode(403) : Json(node);
         }
 
         // A GroupList node as GroupList.cs reads it.
-        static JsonObject G(string nl, string en, IEnumerable<int> ids = null, int db = 0, IEnumerable<JsonObject> subs = null) => new JsonObject
+        static JsonObject Group(string nameNl, string nameEn, IEnumerable<int> ids = null, int db = 0, IEnumerable<JsonObject> subs = null) => new JsonObject
         {
-            ["Name_NL"] = nl, ["Name_EN"] = en, ["DbId"] = db,
-            ["SongIds"] = new JsonArray((ids ?? new int[0]).Select(i => (JsonNode)i).ToArray()),
+            ["Name_NL"] = nameNl, ["Name_EN"] = nameEn, ["DbId"] = db,
+            ["SongIds"] = new JsonArray((ids ?? new int[0]).Select(x => (JsonNode)x).ToArray()),
             ["SubItems"] = new JsonArray((subs ?? new JsonObject[0]).ToArray())
         };
 
-        static JsonObject Top(string nl, string en, string tag, IEnumerable<JsonObject> subs)
+        static JsonObject Top(string nameNl, string nameEn, string tag, IEnumerable<JsonObject> subs)
         {
-            var m = G(nl, en, subs: subs);
-            m["Show"] = true;
-            m["Tag"] = tag;
-            return m;
+            var main = Group(nameNl, nameEn, subs: subs);
+            main["Show"] = true;
+            main["Tag"] = tag;
+            return main;
         }
 
-        internal static IEnumerable<JsonObject> Walk(JsonNode a) =>
-            (a as JsonArray ?? new JsonArray()).Cast<JsonObject>().SelectMany(n => Walk(n["SubItems"]).Prepend(n));
+        internal static IEnumerable<JsonObject> Walk(JsonNode nodes) =>
+            (nodes as JsonArray ?? new JsonArray()).Cast<JsonObject>().SelectMany(x => Walk(x["SubItems"]).Prepend(x));
     }
 
     // Tables of the region database, named as the app's SoundTrack and Genre classes.

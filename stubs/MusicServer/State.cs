@@ -8,9 +8,20 @@ namespace MusicServer
 {
     record Track(int Id, string Artist, string Title, string Time, int Bpm, int Type, int Genre, int Year, string Region);
 
-    class Entry { public string Pid; public Track T; public int S; }
+    // A playlist entry; Status 0 played, 1 playing, 2 queued.
+    class Entry
+    {
+        public string PlaylistId;
+        public Track Track;
+        public int Status;
+    }
 
-    class Request { public Track T; public string Sender; public int Count; }
+    class Request
+    {
+        public Track Track;
+        public string Sender;
+        public int Count;
+    }
 
     class State
     {
@@ -23,128 +34,194 @@ namespace MusicServer
         public State(JsonNode seed)
         {
             Seed = seed;
-            foreach (var g in seed["genres"].AsArray()) Genres[(int)g[0]] = (string)g[1];
-            foreach (var (region, r) in seed["regions"].AsObject())
+            foreach (var genre in seed["genres"].AsArray())
+                Genres[(int)genre[0]] = (string)genre[1];
+            foreach (var (region, regionNode) in seed["regions"].AsObject())
             {
                 Regions.Add(region);
-                foreach (var t in r["tracks"].AsArray())
-                    Tracks[(int)t[0]] = new Track((int)t[0], (string)t[1], (string)t[2], (string)t[3], (int)t[4], (int)t[5], (int)t[6], (int)t[7], region);
+                foreach (var track in regionNode["tracks"].AsArray())
+                {
+                    Tracks[(int)track[0]] = new Track((int)track[0], (string)track[1], (string)track[2], (string)track[3],
+                        (int)track[4], (int)track[5], (int)track[6], (int)track[7], region);
+                }
             }
-            foreach (var n in Server.Walk(seed["proglists"])) { n["SubItems"] ??= new JsonArray(); n["Color"] ??= false; }
-            foreach (var n in Server.Walk(seed["soundeffects"])) n["SubItems"] ??= new JsonArray();
-            foreach (JsonObject po in seed["players"].AsArray())
+            foreach (var node in Server.Walk(seed["proglists"]))
             {
-                var p = new Player { Info = (JsonObject)seed["player"].DeepClone(), Menu = seed["menu"].DeepClone().AsArray(), Progs = seed["proglists"].DeepClone().AsArray() };
-                foreach (var (k, v) in po) if (!k.StartsWith("_")) p.Info[k] = v.DeepClone();
-                p.Pin = (string)po["_pincode"] ?? "";
-                p.Imports = (po["_imports"] ?? new JsonArray()).DeepClone().AsArray();
-                foreach (var id in po["_playlist"].AsArray()) p.Add(Tracks[(int)id]);
-                foreach (var r in po["_requests"]?.AsArray() ?? new JsonArray())
-                    p.Requests.Add(new Request { T = Tracks[(int)r[0]], Sender = (string)r[1], Count = (int)r[2] });
-                p.Fix();
-                Players[p.Id] = p;
+                node["SubItems"] ??= new JsonArray();
+                node["Color"] ??= false;
+            }
+            foreach (var node in Server.Walk(seed["soundeffects"]))
+                node["SubItems"] ??= new JsonArray();
+            foreach (JsonObject playerNode in seed["players"].AsArray())
+            {
+                var player = new Player
+                {
+                    Info = (JsonObject)seed["player"].DeepClone(),
+                    Menu = seed["menu"].DeepClone().AsArray(),
+                    Progs = seed["proglists"].DeepClone().AsArray()
+                };
+                foreach (var (key, value) in playerNode)
+                {
+                    if (!key.StartsWith("_"))
+                        player.Info[key] = value.DeepClone();
+                }
+                player.Pin = (string)playerNode["_pincode"] ?? "";
+                player.Imports = (playerNode["_imports"] ?? new JsonArray()).DeepClone().AsArray();
+                foreach (var id in playerNode["_playlist"].AsArray())
+                    player.Add(Tracks[(int)id]);
+                foreach (var request in playerNode["_requests"]?.AsArray() ?? new JsonArray())
+                    player.Requests.Add(new Request { Track = Tracks[(int)request[0]], Sender = (string)request[1], Count = (int)request[2] });
+                player.Fix();
+                Players[player.Id] = player;
             }
         }
 
         // A PUT players/{id}/userdata from a linked sender; false when the player cannot do it.
-        public bool Command(Player p, string type, IFormCollection f)
+        public bool Command(Player player, string type, IFormCollection form)
         {
-            string a = f["action"];
-            int.TryParse(a, out var num);
-            var e = p.List.FirstOrDefault(x => x.Pid == a && x.S == 2);
-            var i = e == null ? -1 : p.List.IndexOf(e);
+            string action = form["action"];
+            int.TryParse(action, out var number);
+            var entry = player.List.FirstOrDefault(x => x.PlaylistId == action && x.Status == 2);
+            var index = entry == null ? -1 : player.List.IndexOf(entry);
             switch (type)
             {
-                case "app_version": p.Version = a; return true;
-                case "player_play": p.Mode = "Playing"; return true;
-                case "player_pauze": p.Mode = "Paused"; return true;
-                case "player_stop": p.Mode = "Stopped"; return true;
+                case "app_version":
+                    player.Version = action;
+                    return true;
+                case "player_play":
+                    player.Mode = "Playing";
+                    return true;
+                case "player_pauze":
+                    player.Mode = "Paused";
+                    return true;
+                case "player_stop":
+                    player.Mode = "Stopped";
+                    return true;
                 case "player_next":
-                    var cur = p.List.FirstOrDefault(x => x.S == 1);
-                    if (cur == null) return false;
-                    cur.S = 0;
+                    var playing = player.List.FirstOrDefault(x => x.Status == 1);
+                    if (playing == null)
+                        return false;
+                    playing.Status = 0;
                     return true;
                 case "soundeffect":
-                    if (!Server.Walk(Seed["soundeffects"]).Any(n => (string)n["LoadName"] == a)) return false;
-                    p.Effect = a;
+                    if (!Server.Walk(Seed["soundeffects"]).Any(x => (string)x["LoadName"] == action))
+                        return false;
+                    player.Effect = action;
                     return true;
                 case "playlist_playnext":
-                    if (e != null) p.List.Remove(e);
-                    else if (Tracks.TryGetValue(num, out var t)) e = new Entry { Pid = "pl" + ++p.Next, T = t, S = 2 };
-                    else return false;
-                    p.List.Insert(p.List.FindLastIndex(x => x.S != 2) + 1, e);
+                    if (entry != null)
+                        player.List.Remove(entry);
+                    else if (Tracks.TryGetValue(number, out var track))
+                        entry = new Entry { PlaylistId = "pl" + ++player.Next, Track = track, Status = 2 };
+                    else
+                        return false;
+                    player.List.Insert(player.List.FindLastIndex(x => x.Status != 2) + 1, entry);
                     return true;
                 case "playlist_move_up":
                 case "playlist_move_down":
-                    var j = i + (type == "playlist_move_up" ? -1 : 1);
-                    if (e == null || j < 0 || j >= p.List.Count || p.List[j].S != 2) return e != null;
-                    (p.List[i], p.List[j]) = (p.List[j], p.List[i]);
+                    var other = index + (type == "playlist_move_up" ? -1 : 1);
+                    if (entry == null || other < 0 || other >= player.List.Count || player.List[other].Status != 2)
+                        return entry != null;
+                    (player.List[index], player.List[other]) = (player.List[other], player.List[index]);
                     return true;
-                case "playlist_delete": return p.List.Remove(p.List.FirstOrDefault(x => x.Pid == a));
+                case "playlist_delete":
+                    return player.List.Remove(player.List.FirstOrDefault(x => x.PlaylistId == action));
                 case "accept_request":
-                    var rq = p.Requests.FirstOrDefault(x => x.T.Id.ToString() == f["songid"]);
-                    if (rq == null) return false;
-                    p.Requests.Remove(rq);
-                    if (a == "True") p.Add(rq.T);
+                    var request = player.Requests.FirstOrDefault(x => x.Track.Id.ToString() == form["songid"]);
+                    if (request == null)
+                        return false;
+                    player.Requests.Remove(request);
+                    if (action == "True")
+                        player.Add(request.Track);
                     return true;
-                case "importlists_ready": p.ImportsDone.Add(f["senderid"]); return true;
+                case "importlists_ready":
+                    player.ImportsDone.Add(form["senderid"]);
+                    return true;
                 case "proglist_add":
                 case "proglist_replace":
-                    var prog = Server.Walk(p.Progs).FirstOrDefault(n => a != null && (string)n["LoadName"] == a);
-                    if (prog == null) return false;
-                    if (type == "proglist_replace") { p.Clear(); foreach (var n in Server.Walk(p.Progs)) n["Color"] = false; }
+                    var prog = Server.Walk(player.Progs).FirstOrDefault(x => action != null && (string)x["LoadName"] == action);
+                    if (prog == null)
+                        return false;
+                    if (type == "proglist_replace")
+                    {
+                        player.Clear();
+                        foreach (var node in Server.Walk(player.Progs))
+                            node["Color"] = false;
+                    }
                     prog["Color"] = true;
-                    foreach (var id in prog["SongIds"].AsArray()) p.Add(Tracks[(int)id]);
+                    foreach (var id in prog["SongIds"].AsArray())
+                        player.Add(Tracks[(int)id]);
                     return true;
                 case "favoritelist":
-                    var ids = (a ?? "").Split(',').Where(x => int.TryParse(x, out var n) && Tracks.ContainsKey(n)).Select(int.Parse).ToList();
-                    if (ids.Count == 0) return false;
-                    if (f["mode"] == "0")
+                    var ids = (action ?? "").Split(',').Where(x => int.TryParse(x, out var id) && Tracks.ContainsKey(id)).Select(int.Parse).ToList();
+                    if (ids.Count == 0)
+                        return false;
+                    if (form["mode"] == "0")
                     {
-                        string sender = f["sender"], name = f["name"];
-                        var nextId = Server.Walk(p.Progs).Max(n => (int)n["Id"]) + 1;
-                        var box = p.Progs.Cast<JsonObject>().FirstOrDefault(n => (string)n["Name"] == sender && n["LoadName"] == null);
-                        if (box == null) p.Progs.Add(box = new JsonObject { ["Id"] = nextId++, ["Name"] = sender, ["Color"] = false, ["SubItems"] = new JsonArray() });
-                        var subs = box["SubItems"].AsArray();
-                        subs.Remove(subs.FirstOrDefault(n => (string)n["Name"] == name));
-                        subs.Add(new JsonObject { ["Id"] = nextId, ["Name"] = name, ["LoadName"] = sender + "/" + name, ["Color"] = false,
-                            ["SubItems"] = new JsonArray(), ["SongIds"] = new JsonArray(ids.Select(x => (JsonNode)x).ToArray()) });
+                        string sender = form["sender"], name = form["name"];
+                        var nextId = Server.Walk(player.Progs).Max(x => (int)x["Id"]) + 1;
+                        var box = player.Progs.Cast<JsonObject>().FirstOrDefault(x => (string)x["Name"] == sender && x["LoadName"] == null);
+                        if (box == null)
+                        {
+                            box = new JsonObject { ["Id"] = nextId++, ["Name"] = sender, ["Color"] = false, ["SubItems"] = new JsonArray() };
+                            player.Progs.Add(box);
+                        }
+                        var subItems = box["SubItems"].AsArray();
+                        subItems.Remove(subItems.FirstOrDefault(x => (string)x["Name"] == name));
+                        subItems.Add(new JsonObject
+                        {
+                            ["Id"] = nextId, ["Name"] = name, ["LoadName"] = sender + "/" + name, ["Color"] = false,
+                            ["SubItems"] = new JsonArray(), ["SongIds"] = new JsonArray(ids.Select(x => (JsonNode)x).ToArray())
+                        });
                         return true;
                     }
-                    if (f["mode"] == "2") p.Clear();
-                    foreach (var id in ids) p.Add(Tracks[id]);
+                    if (form["mode"] == "2")
+                        player.Clear();
+                    foreach (var id in ids)
+                        player.Add(Tracks[id]);
                     return true;
                 case "media_download":
-                    if (a == null || !p.Media.ContainsKey(a)) return false;
-                    p.OnPlayer.Add(a);
-                    if (f["playlist"] == "True") p.Add(new Track(0, f["sender"], a, "0:10", 0, 1, 0, 0, p.Region));
+                    if (action == null || !player.Media.ContainsKey(action))
+                        return false;
+                    player.OnPlayer.Add(action);
+                    if (form["playlist"] == "True")
+                        player.Add(new Track(0, form["sender"], action, "0:10", 0, 1, 0, 0, player.Region));
                     return true;
             }
             // Any other type is a menu item's: its new value is kept.
-            var item = p.Find(type);
-            if (item == null) return false;
+            var item = player.Find(type);
+            if (item == null)
+                return false;
             switch ((int)item["DesignType"])
             {
                 case 1:
-                    if (!bool.TryParse(a, out var on)) return false;
+                    if (!bool.TryParse(action, out var on))
+                        return false;
                     item["ValueType1"] = on;
                     return true;
                 case 2:
-                    if (!int.TryParse(a, out _)) return false;
-                    item["ValueType2"] = num;
-                    item["ValueText"] = num + " " + ((string)item["ValueText"] ?? "").Split(' ').Last();
+                    if (!int.TryParse(action, out _))
+                        return false;
+                    item["ValueType2"] = number;
+                    item["ValueText"] = number + " " + ((string)item["ValueText"] ?? "").Split(' ').Last();
                     return true;
                 case 3:
                 case 4:
-                    item["ValueType3"] = a ?? "";
+                    item["ValueType3"] = action ?? "";
                     return true;
                 case 7:
                 case 8:
-                    var dic = new JsonObject();
-                    foreach (var kv in (a ?? "").Split(',').Select(x => x.Split('|')).Where(x => x.Length == 2 && int.TryParse(x[0], out _))) dic[kv[1]] = int.Parse(kv[0]);
-                    var ones = dic.Count(x => (int)x.Value == 1);
-                    if ((int)item["DesignType"] == 8 ? ones < ((int?)item["MinValue"] ?? 0) || ones > ((int?)item["MaxValue"] ?? dic.Count) : ones != 1) return false;
-                    item["ValueType" + item["DesignType"]] = dic;
+                    var values = new JsonObject();
+                    var pairs = (action ?? "").Split(',').Select(x => x.Split('|')).Where(x => x.Length == 2 && int.TryParse(x[0], out _));
+                    foreach (var pair in pairs)
+                        values[pair[1]] = int.Parse(pair[0]);
+                    var chosen = values.Count(x => (int)x.Value == 1);
+                    var allowed = (int)item["DesignType"] == 8
+                        ? chosen >= ((int?)item["MinValue"] ?? 0) && chosen <= ((int?)item["MaxValue"] ?? values.Count)
+                        : chosen == 1;
+                    if (!allowed)
+                        return false;
+                    item["ValueType" + item["DesignType"]] = values;
                     return true;
             }
             return (int)item["DesignType"] == 0;
@@ -165,21 +242,23 @@ namespace MusicServer
         public string Id => (string)Info["playerid"];
         public string Region => (string)Info["regiocode"];
 
-        public JsonObject Find(string type) => Server.Walk(Menu).FirstOrDefault(n => (string)n["Type"] == type);
+        public JsonObject Find(string type) => Server.Walk(Menu).FirstOrDefault(x => (string)x["Type"] == type);
 
-        public void Add(Track t) => List.Add(new Entry { Pid = "pl" + ++Next, T = t, S = 2 });
+        public void Add(Track track) => List.Add(new Entry { PlaylistId = "pl" + ++Next, Track = track, Status = 2 });
 
         // Replacing: what plays and what is queued make way for the new list.
         public void Clear()
         {
-            List.RemoveAll(x => x.S == 2);
-            foreach (var x in List) x.S = 0;
+            List.RemoveAll(x => x.Status == 2);
+            foreach (var entry in List)
+                entry.Status = 0;
         }
 
         // The player always plays the first queued entry when nothing else plays.
         public void Fix()
         {
-            if (!List.Any(x => x.S == 1) && List.FirstOrDefault(x => x.S == 2) is Entry q) q.S = 1;
+            if (!List.Any(x => x.Status == 1) && List.FirstOrDefault(x => x.Status == 2) is Entry queued)
+                queued.Status = 1;
         }
 
         public JsonObject Status()
@@ -189,13 +268,14 @@ namespace MusicServer
             {
                 ["playlist"] = new JsonArray(List.Select(x => (JsonNode)new JsonObject
                 {
-                    ["id"] = x.T.Id, ["artist"] = x.T.Artist, ["title"] = x.T.Title, ["filetype"] = x.T.Type, ["statusid"] = x.S,
-                    ["playlistID"] = x.Pid, ["status"] = x.S == 0 ? "Played" : x.S == 1 ? Mode : "Queued", ["time"] = x.T.Time, ["bpm"] = x.T.Bpm.ToString()
+                    ["id"] = x.Track.Id, ["artist"] = x.Track.Artist, ["title"] = x.Track.Title, ["filetype"] = x.Track.Type,
+                    ["statusid"] = x.Status, ["playlistID"] = x.PlaylistId,
+                    ["status"] = x.Status == 0 ? "Played" : x.Status == 1 ? Mode : "Queued", ["time"] = x.Track.Time, ["bpm"] = x.Track.Bpm.ToString()
                 }).ToArray()),
-                ["requests"] = new JsonArray(Requests.AsEnumerable().Reverse().Select(r => (JsonNode)new JsonObject
+                ["requests"] = new JsonArray(Requests.AsEnumerable().Reverse().Select(x => (JsonNode)new JsonObject
                 {
-                    ["senderID"] = r.Sender, ["songid"] = r.T.Id, ["artist"] = r.T.Artist, ["title"] = r.T.Title, ["filetype"] = r.T.Type,
-                    ["statusID"] = 0, ["status"] = "Waiting", ["requestCount"] = r.Count, ["time"] = r.T.Time, ["bpm"] = r.T.Bpm.ToString()
+                    ["senderID"] = x.Sender, ["songid"] = x.Track.Id, ["artist"] = x.Track.Artist, ["title"] = x.Track.Title, ["filetype"] = x.Track.Type,
+                    ["statusID"] = 0, ["status"] = "Waiting", ["requestCount"] = x.Count, ["time"] = x.Track.Time, ["bpm"] = x.Track.Bpm.ToString()
                 }).ToArray()),
                 ["settings"] = new JsonObject
                 {

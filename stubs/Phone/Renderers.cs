@@ -18,8 +18,6 @@ namespace PhoneStandIn
             Later(async () =>
             {
                 AddMedia.CroppedImage = crop.Image;
-                AddMedia.CroppedImageWidth = 1080;
-                AddMedia.CroppedImageHeight = 1080;
                 Print($"cropped {crop.Image?.Length ?? 0} bytes");
                 await crop.Navigation.PopModalAsync();
                 crop.RefreshAction?.Invoke();

@@ -164,7 +164,7 @@ namespace PhoneStandIn
             switch (element)
             {
                 case Label label:
-                    Show(label.Text ?? label.FormattedText?.ToString(), tap, lines, targets);
+                    Show(label.Text, tap, lines, targets);
                     return;
                 case Button button:
                     var caption = string.IsNullOrEmpty(button.Text) ? ImageName(button.ImageSource) : button.Text;
@@ -228,25 +228,8 @@ namespace PhoneStandIn
         {
             var texts = new List<string>();
             var mine = new List<Target>();
-            switch (cell)
-            {
-                case ViewCell viewCell:
-                    if (viewCell.View != null)
-                        Walk(viewCell.View, tap, texts, mine);
-                    break;
-                case TextCell textCell:
-                    Show(textCell.Text, tap, texts, mine);
-                    Show(textCell.Detail, tap, texts, mine);
-                    break;
-                case SwitchCell switchCell:
-                    Show(switchCell.Text, tap, texts, mine);
-                    texts.Add(switchCell.On ? "(on)" : "(off)");
-                    break;
-                case EntryCell entryCell:
-                    Show(entryCell.Label, tap, texts, mine);
-                    texts.Add("{" + entryCell.Placeholder + ": " + entryCell.Text + "}");
-                    break;
-            }
+            if (cell is ViewCell viewCell && viewCell.View != null)
+                Walk(viewCell.View, tap, texts, mine);
             foreach (var action in cell.ContextActions)
                 mine.Add(new Target { Text = action.Text, Tap = ((IMenuItemController)action).Activate });
             var row = string.Join(" | ", texts);

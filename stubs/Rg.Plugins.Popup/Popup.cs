@@ -16,8 +16,6 @@ namespace Rg.Plugins.Popup.Pages
 
         // What the platform calls once the appearing animation has run.
         public void SendAppearingAnimationEnd() => OnAppearingAnimationEnd();
-
-        public bool SendBackgroundClick() => OnBackgroundClicked();
     }
 }
 

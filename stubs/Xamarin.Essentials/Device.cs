@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials (the device): app, device, network and display facts; the network and display are settable.
+// Stand-in for Xamarin.Essentials (the device): app, device, network and display facts; the display is settable.
 using System;
 
 namespace Xamarin.Essentials
@@ -15,16 +15,12 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
-        Unknown = 0,
-        None = 1,
-        Local = 2,
-        ConstrainedInternet = 3,
         Internet = 4
     }
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
+        public static NetworkAccess NetworkAccess { get; } = NetworkAccess.Internet;
     }
 
     public struct DisplayInfo

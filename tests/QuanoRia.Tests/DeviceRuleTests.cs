@@ -13,36 +13,6 @@ namespace QuanoRia.Tests
 {
     public class DeviceRuleTests
     {
-        // What the page shows beside a label (a switch's "(on)"/"(off)", a list's value).
-        static string Beside(AppSession s, string label)
-        {
-            var lines = s.Phone.Screen().Split(Environment.NewLine).ToList();
-            return lines[lines.IndexOf(label) + 1];
-        }
-
-        [Fact]
-        public void CheckListPageRefusesBelowMinimumAndAboveMaximum()
-        {
-            using var s = new AppSession();
-            SettingsJobTests.OpenSettings(s);
-            var p = s.Phone;
-            p.Tap("Genres played");
-            p.Type("Rock", "on");
-            p.Type("Jazz", "on");
-            Assert.Contains("alert: Limit | Select at most 3 [OK]", p.Lines);
-            Assert.Equal("(off)", Beside(s, "Jazz"));
-            p.Type("Pop", "off");
-            p.Type("Dance", "off");
-            p.Type("Rock", "off");
-            Assert.Contains("alert: Limit | Select at least 1 [OK]", p.Lines);
-            Assert.Equal("(on)", Beside(s, "Rock"));
-            p.Back();
-
-            Assert.Equal("1", Beside(s, "Genres played"));
-            var genres = SettingsJobTests.Item(s, "CAFE01", "genres")["ValueType8"];
-            Assert.Equal(new[] { 0, 0, 1, 0 }, new[] { "Pop", "Dance", "Rock", "Jazz" }.Select(g => (int)genres[g]));
-        }
-
         [Fact]
         public void J17_DeviceDimensionsFromTheActivityAndInsets()
         {

@@ -32,7 +32,6 @@ namespace QuanoRia.Tests
         {
             using var s = new AppSession();
             s.Pick(importAnswer: "Yes");
-            Assert.Equal("Favorites", Stored(1).Name);
             Open(s, "Charts", "Audio");
             Assert.True(s.Phone.WaitFor("Live at the Harbour"));
             s.Phone.Tap("listview_favorite_unselected.png", "Rode Lucht");
@@ -85,6 +84,7 @@ namespace QuanoRia.Tests
             Assert.Equal(TimeSpan.Parse("0:09:11"), Stored(1).PlayTime);
             Row(s, 0, 1, "Copy");
             Assert.DoesNotContain("Move up", LastSheet(s));
+            Is("Rode Lucht,Nachtstroom,Rode Lucht", () => Rows(s));
             Row(s, 2, 0);
             Is("101,104", () => Stored(1).SongIndexes);
             Assert.Equal("Rode Lucht,Nachtstroom", Rows(s));

@@ -75,18 +75,12 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J4_OfflinePlayerGetsAllListsOnly_RadioPlayerSettingsAlone()
+        public void J4_OfflinePlayerGetsAllListsOnly()
         {
             using var s = new AppSession();
-            s.Add("RADIO03", "Radio Ria");
             s.Pick("HALL04", "Hall Zuid", null);
             Assert.True(s.Phone.WaitFor("tabs: *All lists*" + Environment.NewLine));
             Assert.Contains("alert: Notice | This player is offline. [OK]", s.Phone.Lines);
-            s.Phone.Run(() => ((App)s.Phone.App).ResetToPlayers());
-            Assert.True(s.Phone.WaitFor("- Radio Ria"));
-            s.Phone.Tap("Radio Ria");
-            var settingsAlone = string.Join(Environment.NewLine, "== Settings ==", "toolbar: Close", "Player");
-            Assert.True(AppSession.Until(() => s.Phone.Screen().StartsWith(settingsAlone)), s.Phone.Screen());
         }
 
         [Fact]

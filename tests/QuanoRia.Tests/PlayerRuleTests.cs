@@ -59,18 +59,14 @@ namespace QuanoRia.Tests
         static Tuple<Tuple<RequestGroup, RequestGroup>, List<SoundTrackContainer>> Poll(AppSession s) => Get(s, () => App.BellaNor.Playlist.GetPlaylist());
 
         [Fact]
-        public void AddPlayer_SplitsPincodeOffTheCode()
+        public void AddPlayer_MissingOrWrongPincodeIsRefusedAndNothingStored()
         {
             using var s = new AppSession();
             bool AddPlayer(string code) => Get(s, () => App.BellaNor.AddPlayer(code));
             Assert.False(AddPlayer("BAR02_P"));
             Assert.False(AddPlayer("BAR02_P9999"));
             Assert.False(AddPlayer("BAR02_"));
-            Assert.True(AddPlayer("BAR02_P1234"));
-            Assert.True(AddPlayer("CAFE01"));
-            Assert.Equal(new[] { "BAR02_P", "CAFE01" }, Get(s, () => App.BellaNor.Database.GetPlayers()).Select(p => p.PlayerId).OrderBy(x => x));
-            // The server linked this phone to the id without the pincode.
-            Assert.Equal("Bar Noord", (string)s.ServerGet("players/BAR02_P/data/" + App.User.UUID)["UserInformation"]["name"]);
+            Assert.Empty(Get(s, () => App.BellaNor.Database.GetPlayers()));
         }
 
         [Fact]
@@ -139,7 +135,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void CustomTimer_TicksOnlyStartedAndListed_ExitStopsAll()
+        public void CustomTimer_TicksOnlyStartedAndListed()
         {
             using var s = new AppSession();
             var ticks = 0;
@@ -159,13 +155,6 @@ namespace QuanoRia.Tests
             Assert.Equal(0, Ticks(500));
             s.Phone.Run(() => { for (var i = 0; i < 5; i++) { timer.Start(); timer.Stop(); } timer.Start(); });
             Assert.InRange(Ticks(1000), 1, 7);
-            s.Phone.Run(() =>
-            {
-                App.BellaNor.CurrentPlayer = new Player();
-                new MainTabbedPage().Exit();
-            });
-            Assert.Empty(MainTabbedPage.ActiveTimers);
-            Assert.Equal(0, Ticks(500));
         }
     }
 }

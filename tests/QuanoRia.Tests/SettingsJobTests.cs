@@ -12,7 +12,7 @@ namespace QuanoRia.Tests
     public class SettingsJobTests
     {
         // A menu item as the server hands the player's menu to the app.
-        internal static JsonNode Item(AppSession s, string player, string type)
+        static JsonNode Item(AppSession s, string player, string type)
         {
             var uuid = s.Phone.Run(() => App.User.UUID);
             return Walk(s.ServerGet($"players/{player}/data/{uuid}")["Menu"]).First(n => (string)n["Type"] == type);
@@ -21,11 +21,18 @@ namespace QuanoRia.Tests
         static IEnumerable<JsonNode> Walk(JsonNode list) =>
             (list as JsonArray ?? new JsonArray()).SelectMany(n => Walk(n["SubItems"]).Prepend(n));
 
-        internal static void OpenSettings(AppSession s)
+        static void OpenSettings(AppSession s)
         {
             s.Pick();
             s.Phone.Tap("Menu");
             s.Phone.Tap("Settings");
+        }
+
+        // What the page shows beside a label (a switch's "(on)"/"(off)", a list's value).
+        static string Beside(AppSession s, string label)
+        {
+            var lines = s.Phone.Screen().Split(Environment.NewLine).ToList();
+            return lines[lines.IndexOf(label) + 1];
         }
 
         [Fact]
@@ -63,6 +70,29 @@ namespace QuanoRia.Tests
             Assert.True(kept.First(i => i.Type == "type2").ValueType1);
             Assert.Equal(55, kept.First(i => i.DisplayName == "Player").SubItems.First(i => i.Type == "volume").ValueType2);
             Assert.DoesNotContain("== Settings ==", p.Screen());
+        }
+
+        [Fact]
+        public void CheckListPageRefusesBelowMinimumAndAboveMaximum()
+        {
+            using var s = new AppSession();
+            OpenSettings(s);
+            var p = s.Phone;
+            p.Tap("Genres played");
+            p.Type("Rock", "on");
+            p.Type("Jazz", "on");
+            Assert.Contains("alert: Limit | Select at most 3 [OK]", p.Lines);
+            Assert.Equal("(off)", Beside(s, "Jazz"));
+            p.Type("Pop", "off");
+            p.Type("Dance", "off");
+            p.Type("Rock", "off");
+            Assert.Contains("alert: Limit | Select at least 1 [OK]", p.Lines);
+            Assert.Equal("(on)", Beside(s, "Rock"));
+            p.Back();
+
+            Assert.Equal("1", Beside(s, "Genres played"));
+            var genres = Item(s, "CAFE01", "genres")["ValueType8"];
+            Assert.Equal(new[] { 0, 0, 1, 0 }, new[] { "Pop", "Dance", "Rock", "Jazz" }.Select(g => (int)genres[g]));
         }
 
         [Fact]

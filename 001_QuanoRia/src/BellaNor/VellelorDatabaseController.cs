@@ -102,8 +102,8 @@ namespace BellaNor
         });
 
         /// <summary>
-        /// Below the app's database version: creates or updates the local tables, makes sure the main
-        /// favourites list (Id 1) exists and stores the new version.
+        /// Below the app's database version: makes sure the main favourites list (Id 1) exists and
+        /// stores the new version.
         /// </summary>
         public async Task UpgradeDatabaseIfRequired()
         {
@@ -111,7 +111,6 @@ namespace BellaNor
                 return;
 
             var db = await Local();
-            await db.CreateTablesAsync<Player, FavoriteList>();
             if (await db.FindAsync<FavoriteList>(1) == null)
                 await db.InsertOrReplaceAsync(new FavoriteList { Id = 1, Name = "Favorites", SongIndexes = "" });
 
