@@ -70,6 +70,11 @@ namespace PhoneStandIn
 
         public override SynchronizationContext CreateCopy() => this;
 
+        // An async void handler started here is work of this thread until it ends, awaits included.
+        public override void OperationStarted() => Interlocked.Increment(ref _pending);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref _pending);
+
         public T Invoke<T>(Func<T> func)
         {
             if (Thread.CurrentThread == Thread)
