@@ -69,12 +69,16 @@ namespace QuanoRia.Tests
             Phone.Settle();
         }
 
-        /// <summary>CAFE01's status on the server.</summary>
-        public JsonNode Status() => ServerGet("players/CAFE01/data/status");
+        /// <summary>A player's status on the server.</summary>
+        public JsonNode Status(string player = "CAFE01") => ServerGet($"players/{player}/data/status");
 
-        /// <summary>The server's playlist ids for CAFE01 not played yet.</summary>
-        public string Queue() =>
-            string.Join(",", Status()["playlist"].AsArray().Where(t => (int)t["statusid"] != 0).Select(t => (int)t["id"]));
+        /// <summary>The server's playlist ids for a player not played yet.</summary>
+        public string Queue(string player = "CAFE01") =>
+            string.Join(",", Status(player)["playlist"].AsArray().Where(t => (int)t["statusid"] != 0).Select(t => (int)t["id"]));
+
+        /// <summary>A server list's nodes and, below each, its SubItems' nodes.</summary>
+        public static IEnumerable<JsonNode> Walk(JsonNode list) =>
+            (list as JsonArray ?? new JsonArray()).SelectMany(n => Walk(n["SubItems"]).Prepend(n));
 
         /// <summary>Waits up to 10 s for the condition; false when it never held.</summary>
         public static bool Until(Func<bool> done)

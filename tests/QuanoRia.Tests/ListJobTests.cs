@@ -69,7 +69,7 @@ namespace QuanoRia.Tests
             Assert.True(s.Phone.WaitFor("Satellite Heart"));
             s.Phone.Answer("Accept");
             s.Phone.Tap("Satellite Heart");
-            Is("102,107,111", () => string.Join(",", s.ServerGet("players/LOUNGE05/data/status")["playlist"].AsArray().Select(t => (int)t["id"])));
+            Is("102,107,111", () => s.Queue("LOUNGE05"));
         }
 
         [Fact]
@@ -109,16 +109,20 @@ namespace QuanoRia.Tests
             s.Phone.Answer("Road");
             s.Phone.Tap("Create list");
             Is(true, () => Stored("Road") != null);
+            // Opens a list once My lists shows its row (a printed line may already hold its name).
+            void OpenList(string list)
+            {
+                Assert.True(AppSession.Until(() => s.Phone.Screen().Contains("- " + list)));
+                s.Phone.Tap(list);
+            }
             void Option(string list, string option, string answer)
             {
-                Assert.True(s.Phone.WaitFor(list));
-                s.Phone.Tap(list);
+                OpenList(list);
                 s.Phone.Answer(option);
                 s.Phone.Answer(answer);
                 s.Phone.Tap("List options");
             }
-            Assert.True(s.Phone.WaitFor("Mixtape from the bar"));
-            s.Phone.Tap("Mixtape from the bar");
+            OpenList("Mixtape from the bar");
             Assert.True(s.Phone.WaitFor("Glass Rivers"));
             s.Phone.Answer("Copy");
             s.Phone.Tap("listview_options.png", "Glass Rivers");

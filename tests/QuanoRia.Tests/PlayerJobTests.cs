@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using BellaNor;
@@ -101,8 +99,7 @@ namespace QuanoRia.Tests
             s.Phone.Answer("Replace playlist");
             s.Phone.Tap("Dinner");
             Assert.True(AppSession.Until(() => s.Queue() == "102,105,110"));
-            IEnumerable<JsonNode> All(JsonNode a) => a.AsArray().SelectMany(n => All(n["SubItems"]).Prepend(n));
-            Assert.Equal(new[] { "dinner" }, All(s.ServerGet("players/CAFE01/data/proglists")).Where(n => (bool)n["Color"]).Select(n => (string)n["LoadName"]));
+            Assert.Equal(new[] { "dinner" }, AppSession.Walk(s.ServerGet("players/CAFE01/data/proglists")).Where(n => (bool)n["Color"]).Select(n => (string)n["LoadName"]));
         }
 
         [Fact]

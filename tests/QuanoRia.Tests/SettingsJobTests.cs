@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -15,11 +14,8 @@ namespace QuanoRia.Tests
         static JsonNode Item(AppSession s, string player, string type)
         {
             var uuid = s.Phone.Run(() => App.User.UUID);
-            return Walk(s.ServerGet($"players/{player}/data/{uuid}")["Menu"]).First(n => (string)n["Type"] == type);
+            return AppSession.Walk(s.ServerGet($"players/{player}/data/{uuid}")["Menu"]).First(n => (string)n["Type"] == type);
         }
-
-        static IEnumerable<JsonNode> Walk(JsonNode list) =>
-            (list as JsonArray ?? new JsonArray()).SelectMany(n => Walk(n["SubItems"]).Prepend(n));
 
         static void OpenSettings(AppSession s)
         {
