@@ -68,6 +68,8 @@ namespace QuanoRia.Tests
             s.Phone.Back();
             s.Phone.Back();
             Open(s, "My lists", "Favorites");
+            // The page fills its rows off the main thread.
+            Assert.True(s.Phone.WaitFor("- Rode Lucht"));
             Row(s, 0, 1, "Copy");
             Is("101,104,101", () => Stored(1).SongIndexes);
             Assert.Equal(TimeSpan.Parse("0:12:52"), Stored(1).PlayTime);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading;
 using QuanoRia.Helpers;
@@ -137,6 +138,10 @@ namespace QuanoRia.Tests
             p.Tap("About");
             Assert.Contains("== About ==", p.Screen());
             p.Tap("Close");
+            // The menu drops a tap within 500 ms of the last one (About): tap once it takes taps again.
+            var menu = p.TopPage;
+            var guard = typeof(Menu).GetField("itemSelected", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(AppSession.Until(() => !p.Run(() => (bool)guard.GetValue(menu))));
             p.Tap("Back to players");
             Assert.Contains("Choose a player to connect to", p.Screen());
             Assert.Empty(MainTabbedPage.ActiveTimers);
