@@ -74,7 +74,8 @@ namespace QuanoRia.Droid
         public void SetValues(Activity activity, WindowInsets windowInsets, bool isInMultiWindowMode)
         {
             Android.Content.Res.Resources resources = activity.Resources;
-            Display display = activity.Display;
+            // The activity's own display accessor exists from Android 11 (R) on.
+            Display display = (int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.R ? activity.Display : activity.WindowManager.DefaultDisplay;
 
             // Returning here leaves every value from the previous call unchanged.
             if (resources == null || display == null)

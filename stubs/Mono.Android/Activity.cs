@@ -1,4 +1,5 @@
-// Stand-in for Android (Mono.Android): the activity's resources, display and window manager.
+// Stand-in for Android (Mono.Android): the activity's resources, display (from R on) and window manager.
+using System;
 using Android.Content.Res;
 using Android.Views;
 
@@ -8,7 +9,8 @@ namespace Android.App
     {
         public Resources Resources { get; set; } = new Resources();
 
-        public Display Display { get; set; } = new Display();
+        // Below R (API 30) the device has no such method.
+        public Display Display => (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.R ? WindowManager.DefaultDisplay : throw new MissingMethodException("Activity.getDisplay");
 
         public WindowManager WindowManager { get; set; } = new WindowManager();
 

@@ -31,6 +31,8 @@ namespace Android.Views
 
     public class WindowManager
     {
+        public Display DefaultDisplay { get; } = new Display();
+
         public WindowMetrics CurrentWindowMetrics { get; set; } = new WindowMetrics();
     }
 
