@@ -43,7 +43,7 @@ namespace QuanoRia
             lvLists.ItemTapped += LvLists_ItemTapped;
         }
 
-        void HandleAllListsLoadedHandler()
+        public void HandleAllListsLoadedHandler()
         {
             LoadData();
         }

@@ -257,7 +257,7 @@ namespace QuanoRia
                 List<string> songList = _mainFavoriteList.SongIndexes.Split(',').ToList();
                 // On list 1 the tapped row's own entry goes; elsewhere the first occurrence of the id.
                 if (_favoriteList.Id.Equals(1))
-                    songList.RemoveAt(_soundTracks.IndexOf(soundTrack));
+                    songList.RemoveAt(EntryIndex(songList, _soundTracks.IndexOf(soundTrack)));
                 else
                     songList.Remove(soundTrack.Id.ToString());
                 _mainFavoriteList.SongIndexes = String.Join(",", songList);
@@ -373,8 +373,7 @@ namespace QuanoRia
                 return;
 
             var item = (SoundTrack)sender.BindingContext;
-            // Position is used for reordering and deletion, so it must equal the entry's position
-            // in SongIndexes.
+            // Row position; reordering and deletion act on the entry it shows (EntryIndex).
             var index = _soundTracks.IndexOf(item);
 
             List<string> options = new List<string>();
@@ -410,10 +409,9 @@ namespace QuanoRia
                 if (response)
                 {
                     List<string> songList = _favoriteList.SongIndexes.Split(',').ToList();
-                    // Removes by row position, not by id, because a list may hold the same id more
-                    // than once; this needs row order in _soundTracks to match entry order in
-                    // SongIndexes.
-                    songList.RemoveAt(index);
+                    // Removes the row's own entry, not the first with its id, because a list may
+                    // hold the same id more than once.
+                    songList.RemoveAt(EntryIndex(songList, index));
 
                     _favoriteList.SongIndexes = String.Join(",", songList);
 
@@ -433,9 +431,10 @@ namespace QuanoRia
 
                 List<string> songList = _favoriteList.SongIndexes.Split(',').ToList();
                 var songId = item.Id.ToString();
-                songList.RemoveAt(index);
-                // Swaps with the entry above, e.g. positions 2 and 1 for index 2.
-                songList.Insert(index - 1, songId);
+                var above = EntryIndex(songList, index - 1);
+                songList.RemoveAt(EntryIndex(songList, index));
+                // Moves the entry to just before the entry of the row above.
+                songList.Insert(above, songId);
 
                 _favoriteList.SongIndexes = String.Join(",", songList);
 
@@ -452,8 +451,9 @@ namespace QuanoRia
 
                 List<string> songList = _favoriteList.SongIndexes.Split(',').ToList();
                 var songId = item.Id.ToString();
-                songList.RemoveAt(index);
-                songList.Insert(index + 1, songId);
+                var below = EntryIndex(songList, index + 1);
+                songList.RemoveAt(EntryIndex(songList, index));
+                songList.Insert(below, songId);
 
                 _favoriteList.SongIndexes = String.Join(",", songList);
 
@@ -488,6 +488,18 @@ namespace QuanoRia
                 await Navigation.PushPopupAsync(popup);
             }
 
+        }
+
+        /// <summary>
+        /// Position in SongIndexes of the entry a row shows. An id whose track the database lacks
+        /// has no row, so each row takes the next entry with its id after the row above's.
+        /// </summary>
+        int EntryIndex(List<string> songList, int row)
+        {
+            int entry = -1;
+            for (int i = 0; i <= row; i++)
+                entry = songList.IndexOf(_soundTracks[i].Id.ToString(), entry + 1);
+            return entry;
         }
 
         async void LvSoundTracks_ItemTapped(object sender, ItemTappedEventArgs e)

@@ -55,9 +55,9 @@ namespace QuanoRia
             // Save as Favoriteslist
             if (action.Equals(AppResources.SaveAsPersonalList))
             {
-                // _songIndexes is only set once LoadData has finished. Before that, or when the
-                // genre lookup returned null, this line would throw rather than show the alert.
-                if (_group == null || _songIndexes.Count == 0)
+                // _songIndexes is only set once LoadData has read the song ids. Before that, or when
+                // the genre lookup returned null, there is nothing to save and the alert shows.
+                if (_group == null || _songIndexes == null || _songIndexes.Count == 0)
                 {
                     await DisplayAlert(AppResources.SaveAsPersonalList, AppResources.NoSoundTracksInList, AppResources.Ok);
                     return;
@@ -315,7 +315,7 @@ namespace QuanoRia
 
         /// <summary>
         /// Runs on a worker thread. UI changes go through BeginInvokeOnMainThread. Any exception is
-        /// swallowed, which leaves the list empty and _loaded false.
+        /// swallowed, which leaves the list empty and _loaded false and hides the loading dialog.
         /// </summary>
         private void LoadData()
         {
@@ -333,8 +333,9 @@ namespace QuanoRia
                         var feechListGenre = await App.BellaNor.Database.GetGenre(_group.DbId);
                         if (feechListGenre == null)
                         {
-                            // Returning here leaves _songIndexes unchanged, the loading dialog
-                            // open and _loaded false.
+                            // Returning here leaves _songIndexes unchanged and _loaded false; the
+                            // loading dialog a favourite reload showed is hidden.
+                            UserDialogs.Instance.HideLoading();
                             return;
                         }
                         
@@ -402,6 +403,7 @@ namespace QuanoRia
                 }
                 catch (Exception)
                 {
+                    UserDialogs.Instance.HideLoading();
                 }
             });
         }

@@ -57,6 +57,8 @@ namespace QuanoRia
                 IsOnlyPage = !App.BellaNor.CurrentPlayer.Online,
             };
             pages.Add(allLists);
+            // Leaving the player lets go of the page's app-wide event.
+            OnExitPlayer += () => App.EventHandlers.OnAllListsLoaded -= allLists.HandleAllListsLoadedHandler;
 
             if (App.BellaNor.CurrentPlayer.Online)
             {
@@ -72,7 +74,7 @@ namespace QuanoRia
                     IconImageSource = Images.TabbarRequests, 
                     Title = AppResources.TabRequests
                 };
-                // The requests page timer is stopped through Exit.
+                // The requests page timers and event are stopped through Exit.
                 OnExitPlayer += requests.StopTimer;
 
                 pages.Add(requests);
@@ -133,7 +135,8 @@ namespace QuanoRia
         }
 
         /// <summary>
-        /// Stops the requests timer and forgets all tracked timers when leaving the player.
+        /// Stops the requests timer, lets go of the pages' app-wide events and forgets all tracked
+        /// timers when leaving the player.
         /// </summary>
         public void Exit()
         {

@@ -294,10 +294,12 @@ namespace QuanoRia
         }
 
         /// <summary>
-        /// Setting the fields to null keeps a second call from stopping the timers twice.
+        /// Setting the fields to null keeps a second call from stopping the timers twice. The page
+        /// also leaves the app-wide requests event.
         /// </summary>
         public void StopTimer()
         {
+            App.EventHandlers.OnRequestsLoaded -= LoadData;
             if (badgeTimer != null)
             {
                 badgeTimer.Stop();

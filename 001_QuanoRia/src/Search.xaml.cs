@@ -117,6 +117,7 @@ namespace QuanoRia
 
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
+                _lastSearch = null;
                 lvSoundTracks.ItemsSource = null;
                 lvSoundTracks.IsVisible = true;
                 lbNoResults.IsVisible = false;
@@ -131,10 +132,10 @@ namespace QuanoRia
                     {
                         if (!string.IsNullOrEmpty(e.NewTextValue))
                         {
-                            // The search is skipped when the trimmed text matches the previous
-                            // value, so adding or removing only surrounding spaces does not query
+                            // The search is skipped when the trimmed text matches the last search
+                            // run, so adding or removing only surrounding spaces does not query
                             // again.
-                            if (string.IsNullOrEmpty(e.OldTextValue) || !e.NewTextValue.Trim().Equals(e.OldTextValue.Trim()))
+                            if (string.IsNullOrEmpty(e.OldTextValue) || !e.NewTextValue.Trim().Equals(_lastSearch))
                             {
                                 // Not awaited, so an exception from the search is not observed
                                 // here.

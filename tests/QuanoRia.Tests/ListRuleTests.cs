@@ -56,39 +56,43 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void TrackOptionsAndUnstarInTheFavouritesWithARepeatedSongActOnTheTappedRow()
+        public void TrackOptionsAndUnstarInTheFavouritesWithARepeatedSongOrAMissingTrackActOnTheTappedRow()
         {
             using var s = new AppSession();
             s.Pick();
+            // A favourite starred on a player of another region has no track here and no row.
+            var favorites = Stored(1);
+            favorites.SongIndexes = "201";
+            Assert.True(App.BellaNor.Database.UpdateFavoriteList(favorites).Result);
             Open(s, "Public lists", "Vrijdag hits");
             Assert.True(s.Phone.WaitFor("Nachtstroom"));
             Row(s, 0, 0);
             Row(s, 1, 0);
-            Is("101,104", () => Stored(1).SongIndexes);
+            Is("201,101,104", () => Stored(1).SongIndexes);
             s.Phone.Back();
             s.Phone.Back();
             Open(s, "My lists", "Favorites");
             // The page fills its rows off the main thread.
             Assert.True(s.Phone.WaitFor("- Rode Lucht"));
             Row(s, 0, 1, "Copy");
-            Is("101,104,101", () => Stored(1).SongIndexes);
+            Is("201,101,104,101", () => Stored(1).SongIndexes);
             Assert.Equal(TimeSpan.Parse("0:12:52"), Stored(1).PlayTime);
             s.Phone.Back();
             Open(s, "Favorites");
             Is("Rode Lucht,Nachtstroom,Rode Lucht", () => Rows(s));
             Row(s, 2, 1, "Move up");
             Assert.DoesNotContain("Move down", LastSheet(s));
-            Is("101,101,104", () => Stored(1).SongIndexes);
+            Is("201,101,101,104", () => Stored(1).SongIndexes);
             Row(s, 1, 1, "Move down");
-            Is("101,104,101", () => Stored(1).SongIndexes);
+            Is("201,101,104,101", () => Stored(1).SongIndexes);
             Row(s, 2, 1, "Delete", "Yes");
-            Is("101,104", () => Stored(1).SongIndexes);
+            Is("201,101,104", () => Stored(1).SongIndexes);
             Assert.Equal(TimeSpan.Parse("0:09:11"), Stored(1).PlayTime);
             Row(s, 0, 1, "Copy");
             Assert.DoesNotContain("Move up", LastSheet(s));
             Is("Rode Lucht,Nachtstroom,Rode Lucht", () => Rows(s));
             Row(s, 2, 0);
-            Is("101,104", () => Stored(1).SongIndexes);
+            Is("201,101,104", () => Stored(1).SongIndexes);
             Assert.Equal("Rode Lucht,Nachtstroom", Rows(s));
         }
 
@@ -100,6 +104,15 @@ namespace QuanoRia.Tests
             s.Phone.Tap("Search");
             s.Phone.Type("Search by title or artist", "AR");
             Is("Nachtstroom,Lights Out,Satellite Heart,Live at the Harbour", () => Rows(s));
+            // Typed without a search tap: a trailing space within the throttle still searches the word.
+            s.Phone.Run(() =>
+            {
+                var bar = ((IElementController)s.Phone.TopPage).Descendants().OfType<SearchBar>().First();
+                bar.Text = "Rode";
+                bar.Text = "Rode ";
+            });
+            Is("Rode Lucht", () => Rows(s));
+            s.Phone.Type("Search by title or artist", "AR");
             s.Phone.Type("To", "126");
             Is("Lights Out,Satellite Heart,Live at the Harbour", () => Rows(s));
             s.Phone.Type("From", "125");
