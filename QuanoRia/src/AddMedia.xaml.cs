@@ -158,7 +158,7 @@ namespace QuanoRia
             DisplayAlert(AppResources.Camera, AppResources.CameraNotSupported, AppResources.Ok);
         }
 
-        private void DeleteMediaFile()
+        private void ClearCroppedImage()
         {
             if (CroppedImage != null)
             {
@@ -171,7 +171,7 @@ namespace QuanoRia
             // A null image counts as a cancelled crop and is handled like answering No.
             if (CroppedImage == null || !await DisplayAlert(AppResources.Upload, AppResources.UploadConfirm, AppResources.Yes, AppResources.No))
             {
-                DeleteMediaFile();
+                ClearCroppedImage();
 
                 _isLoading = false;
 
@@ -200,7 +200,7 @@ namespace QuanoRia
 
             // The shared image is cleared whether or not the upload worked, so a later crop starts
             // empty.
-            DeleteMediaFile();
+            ClearCroppedImage();
 
             UserDialogs.Instance.HideLoading();
 
@@ -215,11 +215,11 @@ namespace QuanoRia
 
             // The user's answer is passed along as a flag; the download call runs for Yes and Not
             // now alike, and only its result decides success.
-            var addToPlayist = await DisplayAlert(AppResources.AddToPlaylist, AppResources.AddPhotoToPlaylist, AppResources.Yes, AppResources.NotNow);
+            var addToPlaylist = await DisplayAlert(AppResources.AddToPlaylist, AppResources.AddPhotoToPlaylist, AppResources.Yes, AppResources.NotNow);
 
             UserDialogs.Instance.ShowLoading(AppResources.Loading);
 
-            var addToPlaylistResult = await App.BellaNor.Media.DownloadMediaToPlayer(uploadResult.Item2, addToPlayist);
+            var addToPlaylistResult = await App.BellaNor.Media.DownloadMediaToPlayer(uploadResult.Item2, addToPlaylist);
 
             UserDialogs.Instance.HideLoading();
 

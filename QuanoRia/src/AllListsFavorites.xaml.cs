@@ -51,20 +51,20 @@ namespace QuanoRia
 
         async void ToolbarItemActionFavoriteList(object sender, EventArgs e)
         {
-            string ret;
+            string action;
 
             // The main favourites list (Id 1) offers only Copy; it cannot be deleted, renamed or
             // sent to the player.
             if (_favoriteList.Id.Equals(1))
-                ret = await DisplayActionSheet(AppResources.ListOptions, AppResources.Cancel, null, AppResources.CopyList);
+                action = await DisplayActionSheet(AppResources.ListOptions, AppResources.Cancel, null, AppResources.CopyList);
             else
-                ret = await DisplayActionSheet(AppResources.ListOptions, AppResources.Cancel, AppResources.DeleteList, AppResources.CopyList, AppResources.RenameList, AppResources.SendtoPlayer, AppResources.LoadtoPlayer);
+                action = await DisplayActionSheet(AppResources.ListOptions, AppResources.Cancel, AppResources.DeleteList, AppResources.CopyList, AppResources.RenameList, AppResources.SendtoPlayer, AppResources.LoadtoPlayer);
 
             // Null comes back when the sheet is dismissed without a choice.
-            if (ret == null || ret.Equals(AppResources.Cancel))
+            if (action == null || action.Equals(AppResources.Cancel))
                 return;
 
-            if (ret.Equals(AppResources.DeleteList))
+            if (action.Equals(AppResources.DeleteList))
             {
                 bool response = await DisplayAlert(AppResources.DeleteList, String.Format(AppResources.ConfirmDeleteList, _favoriteList.Name), AppResources.Yes, AppResources.No);
                 if (response)
@@ -79,7 +79,7 @@ namespace QuanoRia
                 }
 
             }
-            else if (ret.Equals(AppResources.CopyList))
+            else if (action.Equals(AppResources.CopyList))
             {
                 // Copy, Send and Load all refuse a list with no entries.
                 if (String.IsNullOrEmpty(_favoriteList.SongIndexes))
@@ -96,7 +96,7 @@ namespace QuanoRia
                 // original.
                 string name = String.IsNullOrWhiteSpace(result.Value) ? _favoriteList.Name : result.Value;
 
-                FavoriteList _list = new FavoriteList
+                FavoriteList copy = new FavoriteList
                 {
                     Name = name,
                     SongCount = _favoriteList.SongCount,
@@ -107,9 +107,9 @@ namespace QuanoRia
                 // same indexes.
                 string[] indexes = _favoriteList.SongIndexes.Replace("[", "").Replace("]", "").Split(',');
                 var tracks = await App.BellaNor.Database.GetSoundTracks(indexes.ToList());
-                VellelorHelpers.AddSoundTrackPlayTimeToList(_list, tracks);
+                VellelorHelpers.AddSoundTrackPlayTimeToList(copy, tracks);
 
-                if (await App.BellaNor.Database.AddFavoriteList(_list))
+                if (await App.BellaNor.Database.AddFavoriteList(copy))
                 {
                     UserDialogs.Instance.Toast(String.Format(AppResources.ListCreated, name));
                     await Navigation.PopAsync();
@@ -118,7 +118,7 @@ namespace QuanoRia
                     UserDialogs.Instance.Toast(String.Format(AppResources.CouldNotCreateList, name));
 
             }
-            else if (ret.Equals(AppResources.RenameList))
+            else if (action.Equals(AppResources.RenameList))
             {
                 PromptConfig config = new PromptConfig
                 {
@@ -149,7 +149,7 @@ namespace QuanoRia
                     UserDialogs.Instance.Toast(String.Format(AppResources.CouldNotRenameToList, name));
                 }
             }
-            else if (ret.Equals(AppResources.SendtoPlayer))
+            else if (action.Equals(AppResources.SendtoPlayer))
             {
                 // Send and Load are both blocked unless the current player has the favourites
                 // function.
@@ -186,7 +186,7 @@ namespace QuanoRia
                 }
 
             }
-            else if (ret.Equals(AppResources.LoadtoPlayer))
+            else if (action.Equals(AppResources.LoadtoPlayer))
             {
                 if (!App.BellaNor.CurrentPlayer.Favorits)
                 {
@@ -203,20 +203,20 @@ namespace QuanoRia
 
                 // Cancel returns the Cancel text, which matches neither choice and so does
                 // nothing.
-                string after_ret = await DisplayActionSheet(AppResources.LoadtoPlayer, AppResources.Cancel, null, AppResources.AddToPlaylist, AppResources.ReplaceCurrentPlaylist);
-                if (after_ret == null)
+                string loadChoice = await DisplayActionSheet(AppResources.LoadtoPlayer, AppResources.Cancel, null, AppResources.AddToPlaylist, AppResources.ReplaceCurrentPlaylist);
+                if (loadChoice == null)
                     return;
 
-                if (after_ret.Equals(AppResources.AddToPlaylist) || after_ret.Equals(AppResources.ReplaceCurrentPlaylist))
+                if (loadChoice.Equals(AppResources.AddToPlaylist) || loadChoice.Equals(AppResources.ReplaceCurrentPlaylist))
                 {
                     UserDialogs.Instance.ShowLoading(AppResources.Loading);
                     // AddToPlaylist maps to AddAndPlay, the other choice to ReplaceAndPlay.
-                    bool op_result = await App.BellaNor.Lists.SendListToPlayer(_favoriteList, after_ret.Equals(AppResources.AddToPlaylist) ? SendToPlayerType.AddAndPlay : SendToPlayerType.ReplaceAndPlay);
+                    bool sent = await App.BellaNor.Lists.SendListToPlayer(_favoriteList, loadChoice.Equals(AppResources.AddToPlaylist) ? SendToPlayerType.AddAndPlay : SendToPlayerType.ReplaceAndPlay);
                     UserDialogs.Instance.HideLoading();
-                    if (op_result)
+                    if (sent)
                         UserDialogs.Instance.Toast(String.Format(AppResources.AddedToPlaylist, _favoriteList.Name));
                     else
-                        await DisplayAlert(after_ret, String.Format(AppResources.CouldNotSendToPlayer, _favoriteList.Name), AppResources.Ok);
+                        await DisplayAlert(loadChoice, String.Format(AppResources.CouldNotSendToPlayer, _favoriteList.Name), AppResources.Ok);
                 }
 
             }
@@ -306,21 +306,21 @@ namespace QuanoRia
 
             if (result.Equals(AppResources.NewList))
             {
-                var resultC = await UserDialogs.Instance.PromptAsync(AppResources.EnterNameNewList, AppResources.CreateList, AppResources.Create, AppResources.Cancel, AppResources.Name);
-                if (!resultC.Ok || String.IsNullOrWhiteSpace(resultC.Value))
+                var namePrompt = await UserDialogs.Instance.PromptAsync(AppResources.EnterNameNewList, AppResources.CreateList, AppResources.Create, AppResources.Cancel, AppResources.Name);
+                if (!namePrompt.Ok || String.IsNullOrWhiteSpace(namePrompt.Value))
                     return;
 
                 // Exact, case-sensitive name match, and only against the offered lists, so the
                 // current list's name or list 1's name is not rejected.
-                if (favLists.Any(x => x.Name.Equals(resultC.Value)))
+                if (favLists.Any(x => x.Name.Equals(namePrompt.Value)))
                 {
-                    await DisplayAlert(AppResources.CreateList, String.Format(AppResources.ListExists, resultC.Value), AppResources.Ok);
+                    await DisplayAlert(AppResources.CreateList, String.Format(AppResources.ListExists, namePrompt.Value), AppResources.Ok);
                     return;
                 }
 
                 FavoriteList list = new FavoriteList
                 {
-                    Name = resultC.Value,
+                    Name = namePrompt.Value,
                     SongCount = 1,
                     SongIndexes = soundTrack.Id.ToString(),
                 };
@@ -328,9 +328,9 @@ namespace QuanoRia
                 VellelorHelpers.AddSoundTrackPlayTimeToList(list, soundTrack);
 
                 if (await App.BellaNor.Database.AddFavoriteList(list))
-                    UserDialogs.Instance.Toast(String.Format(AppResources.ListCreated, resultC.Value));
+                    UserDialogs.Instance.Toast(String.Format(AppResources.ListCreated, namePrompt.Value));
                 else
-                    UserDialogs.Instance.Toast(String.Format(AppResources.CouldNotCreateList, resultC.Value));
+                    UserDialogs.Instance.Toast(String.Format(AppResources.CouldNotCreateList, namePrompt.Value));
             }
             else
             {
@@ -395,15 +395,15 @@ namespace QuanoRia
             if (App.BellaNor.CurrentPlayer.SongPreview)
                 options.Add(AppResources.Preview);
 
-            string ret = await DisplayActionSheet(item.Title + " - " + item.Artist, AppResources.Cancel, AppResources.Delete, options.ToArray());
-            if (ret == null)
+            string action = await DisplayActionSheet(item.Title + " - " + item.Artist, AppResources.Cancel, AppResources.Delete, options.ToArray());
+            if (action == null)
                 return;
 
-            if (ret.Equals(AppResources.AddToOwnList))
+            if (action.Equals(AppResources.AddToOwnList))
             {
                 await AddListClicked(item);
             }
-            else if (ret.Equals(AppResources.Delete))
+            else if (action.Equals(AppResources.Delete))
             {
                 bool response = await DisplayAlert(AppResources.Delete, String.Format(AppResources.DeleteSoundTrack, item.Title + " - " + item.Artist), AppResources.Yes, AppResources.No);
                 if (response)
@@ -424,7 +424,7 @@ namespace QuanoRia
                 }
 
             }
-            else if (ret.Equals(AppResources.MoveUp))
+            else if (action.Equals(AppResources.MoveUp))
             {
                 if (index == 0)
                     return;
@@ -444,7 +444,7 @@ namespace QuanoRia
                     _soundTracks.Move(index, index - 1);
 
             }
-            else if (ret.Equals(AppResources.MoveDown))
+            else if (action.Equals(AppResources.MoveDown))
             {
                 if (index == _soundTracks.Count - 1)
                     return;
@@ -461,7 +461,7 @@ namespace QuanoRia
                     _soundTracks.Move(index, index + 1);
 
             }
-            else if (ret.Equals(AppResources.Copy))
+            else if (action.Equals(AppResources.Copy))
             {
                 List<string> songList = _favoriteList.SongIndexes.Split(',').ToList();
                 // A copy is appended at the end as a duplicate id, with its play time added again.
@@ -473,7 +473,7 @@ namespace QuanoRia
                 if (await App.BellaNor.Database.UpdateFavoriteList(_favoriteList))
                     _soundTracks.Add(item.Clone());
             }
-            else if (ret.Equals(AppResources.AddToPlaylist))
+            else if (action.Equals(AppResources.AddToPlaylist))
             {
                 bool response = await DisplayAlert(item.Title + " - " + item.Artist, AppResources.AddToPlaylist + "?", AppResources.Yes, AppResources.No);
                 if (response)
@@ -482,7 +482,7 @@ namespace QuanoRia
                 }
 
             }
-            else if (ret.Equals(AppResources.Preview))
+            else if (action.Equals(AppResources.Preview))
             {
                 var popup = new Preview(item);
                 await Navigation.PushPopupAsync(popup);
@@ -538,9 +538,9 @@ namespace QuanoRia
                 if (indexesList.Count > 50)
                     UserDialogs.Instance.ShowLoading(AppResources.Loading);
 
-                var SoundTrackList = await App.BellaNor.Database.GetSoundTracks(indexesList);
+                var soundTracks = await App.BellaNor.Database.GetSoundTracks(indexesList);
                 // A null result still sets _loaded, so OnAppearing will not retry.
-                if (SoundTrackList == null)
+                if (soundTracks == null)
                 {
                     UserDialogs.Instance.HideLoading();
                     _loaded = true;
@@ -549,13 +549,13 @@ namespace QuanoRia
 
                 // Sorts by the first position of each id; the loop below then rebuilds the rows in
                 // full SongIndexes order, duplicates included.
-                SoundTrackList = SoundTrackList.OrderBy(d => indexesList.IndexOf(d.Id.ToString())).ToList();
+                soundTracks = soundTracks.OrderBy(d => indexesList.IndexOf(d.Id.ToString())).ToList();
 
                 _soundTracks = new ObservableCollection<SoundTrack>();
 
                 foreach (var index in indexesList)
                 {
-                    var item = SoundTrackList.FirstOrDefault(x => index.Equals(x.Id.ToString()));
+                    var item = soundTracks.FirstOrDefault(x => index.Equals(x.Id.ToString()));
                     if (item != null)
                     {
                         // A repeated id gets its own cloned row object, so IndexOf, Remove and

@@ -19,12 +19,12 @@ namespace QuanoRia
         private bool _isBusy;
         private bool _loaded;
 
-        public AllListsMainGroups(GroupList struc, bool isFavorite = false)
+        public AllListsMainGroups(GroupList group, bool isFavorite = false)
         {
             InitializeComponent();
-            _items = struc.SubItems;
+            _items = group.SubItems;
             _isFavoriteLists = isFavorite;
-            Title = struc.Name;
+            Title = group.Name;
             if (App.BellaNor.CurrentPlayer.CanSearch)
                 ToolbarItems.Add(new SearchButton(Navigation));
             if (_isFavoriteLists)
@@ -60,28 +60,28 @@ namespace QuanoRia
 
         private async void CreateList()
         {
-            var listName = await UserDialogs.Instance.PromptAsync(AppResources.EnterNameNewList, AppResources.CreateList,
+            var namePrompt = await UserDialogs.Instance.PromptAsync(AppResources.EnterNameNewList, AppResources.CreateList,
                 AppResources.Create, AppResources.Cancel, AppResources.Name);
-            if (!listName.Ok || string.IsNullOrWhiteSpace(listName.Value))
+            if (!namePrompt.Ok || string.IsNullOrWhiteSpace(namePrompt.Value))
                 return;
             // The name comparison is exact and case-sensitive, so names differing only in case
             // count as different lists.
-            if (_lists.Any(x => x.FavoriteList.Name.Equals(listName.Value)))
+            if (_lists.Any(x => x.FavoriteList.Name.Equals(namePrompt.Value)))
             {
                 await DisplayAlert(AppResources.CreateList,
-                    string.Format(AppResources.ListExists, listName.Value), AppResources.Ok);
+                    string.Format(AppResources.ListExists, namePrompt.Value), AppResources.Ok);
                 return;
             }
-            var list = new FavoriteList { Name = listName.Value };
+            var list = new FavoriteList { Name = namePrompt.Value };
             if (await App.BellaNor.Database.AddFavoriteList(list))
             {
-                UserDialogs.Instance.Toast(string.Format(AppResources.ListCreated, listName.Value));
+                UserDialogs.Instance.Toast(string.Format(AppResources.ListCreated, namePrompt.Value));
                 // The row is added only after the database reports success, so the view never
                 // shows a list that was not stored.
                 _lists.Add(new ListContainer(list));
             }
             else
-                UserDialogs.Instance.Toast(string.Format(AppResources.CouldNotCreateList, listName.Value));
+                UserDialogs.Instance.Toast(string.Format(AppResources.CouldNotCreateList, namePrompt.Value));
         }
 
         private void LoadData()

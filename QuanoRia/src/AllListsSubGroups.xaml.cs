@@ -184,22 +184,22 @@ namespace QuanoRia
             // Create new
             if (action.Equals(AppResources.NewList))
             {
-                var resultC = await UserDialogs.Instance.PromptAsync(AppResources.EnterNameNewList, AppResources.CreateList,
+                var namePrompt = await UserDialogs.Instance.PromptAsync(AppResources.EnterNameNewList, AppResources.CreateList,
                                                                      AppResources.Create, AppResources.Cancel, AppResources.Name);
-                if (!resultC.Ok || string.IsNullOrWhiteSpace(resultC.Value))
+                if (!namePrompt.Ok || string.IsNullOrWhiteSpace(namePrompt.Value))
                     return;
 
                 // List exists
-                if (favLists.Any(x => x.Name.Equals(resultC.Value)))
+                if (favLists.Any(x => x.Name.Equals(namePrompt.Value)))
                 {
-                    await DisplayAlert(AppResources.CreateList, string.Format(AppResources.ListExists, resultC.Value), AppResources.Ok);
+                    await DisplayAlert(AppResources.CreateList, string.Format(AppResources.ListExists, namePrompt.Value), AppResources.Ok);
                     return;
                 }
 
                 // Create list
                 var list = new FavoriteList()
                 {
-                    Name = resultC.Value,
+                    Name = namePrompt.Value,
                     SongCount = 1,
                     SongIndexes = soundTrack.Id.ToString(),
                 };
@@ -208,11 +208,11 @@ namespace QuanoRia
                 // Save
                 if (await App.BellaNor.Database.AddFavoriteList(list))
                 {
-                    UserDialogs.Instance.Toast(string.Format(AppResources.ListCreated, resultC.Value));
+                    UserDialogs.Instance.Toast(string.Format(AppResources.ListCreated, namePrompt.Value));
                 }
                 else
                 {
-                    UserDialogs.Instance.Toast(string.Format(AppResources.CouldNotCreateList, resultC.Value));
+                    UserDialogs.Instance.Toast(string.Format(AppResources.CouldNotCreateList, namePrompt.Value));
                 }
                 return;
             }
@@ -330,8 +330,8 @@ namespace QuanoRia
                     List<SoundTrack> soundTracks;
                     if (_group.DbId > 0)
                     {
-                        var feechListGenre = await App.BellaNor.Database.GetGenre(_group.DbId);
-                        if (feechListGenre == null)
+                        var genre = await App.BellaNor.Database.GetGenre(_group.DbId);
+                        if (genre == null)
                         {
                             // Returning here leaves _songIndexes unchanged and _loaded false; the
                             // loading dialog a favourite reload showed is hidden.
@@ -341,7 +341,7 @@ namespace QuanoRia
                         
                         // Genre ids are stored like a JSON array, e.g. "[3,8,15]", and the
                         // brackets are stripped to give "3","8","15".
-                        var songIndexes = feechListGenre.SongIndexes.Replace("[", "").Replace("]", "").Split(',');
+                        var songIndexes = genre.SongIndexes.Replace("[", "").Replace("]", "").Split(',');
                         _songIndexes = songIndexes.ToList();
                     }
                     else

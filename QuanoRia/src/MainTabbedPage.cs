@@ -9,8 +9,8 @@ namespace QuanoRia
     {
         public static List<CustomTimer> ActiveTimers = new List<CustomTimer>();
         
-        public delegate void TimerEventHandler();
-        public event TimerEventHandler OnExitPlayer;
+        public delegate void ExitPlayerEventHandler();
+        public event ExitPlayerEventHandler OnExitPlayer;
 
         /// <summary>
         /// On Android these two tabs load lazily on their first selection.
@@ -110,11 +110,11 @@ namespace QuanoRia
             }
         }
 
-        public void SetiOSRequestBadge(int val)
+        public void SetiOSRequestBadge(int count)
         {
             // One badge slot per tab. Slot 3 is Requests in the online order, and zero shows no
             // badge.
-            Badges = new List<string>() { null, null, null, val == 0 ? null : val.ToString(), null };
+            Badges = new List<string>() { null, null, null, count == 0 ? null : count.ToString(), null };
         }
         
         protected override void OnCurrentPageChanged()

@@ -41,12 +41,12 @@ namespace QuanoRia
 
         private async void BtnAddPlayer_Clicked(object sender, EventArgs e)
         {
-            var r = await UserDialogs.Instance.PromptAsync(AppResources.EnterPlayerCode, AppResources.AddPlayer, AppResources.Ok, AppResources.Cancel);
-            if (r.Ok && !string.IsNullOrWhiteSpace(r.Value))
+            var codePrompt = await UserDialogs.Instance.PromptAsync(AppResources.EnterPlayerCode, AppResources.AddPlayer, AppResources.Ok, AppResources.Cancel);
+            if (codePrompt.Ok && !string.IsNullOrWhiteSpace(codePrompt.Value))
             {
                 UserDialogs.Instance.ShowLoading(AppResources.AddingPlayer);
-                var addPlayer = await App.BellaNor.AddPlayer(r.Value.Trim());
-                if (addPlayer)
+                var added = await App.BellaNor.AddPlayer(codePrompt.Value.Trim());
+                if (added)
                 {
                     // There is a short pause before reloading so the newly added player can show
                     // up in the list.
@@ -68,12 +68,12 @@ namespace QuanoRia
                 return;
 
             // Each cell's BindingContext is the Player row it was built for.
-            var p = (Player)sender.BindingContext;
+            var player = (Player)sender.BindingContext;
 
-            var confirmed = await DisplayAlert(p.Name, String.Format(AppResources.DeletePlayer, p.Name), AppResources.Yes, AppResources.No);
+            var confirmed = await DisplayAlert(player.Name, String.Format(AppResources.DeletePlayer, player.Name), AppResources.Yes, AppResources.No);
             if (confirmed)
             {
-                await App.BellaNor.Database.DeletePlayer(p);
+                await App.BellaNor.Database.DeletePlayer(player);
                 LoadPlayers();
             }
         }
@@ -83,22 +83,22 @@ namespace QuanoRia
             if (e.Item == null)
                 return;
 
-            var p = (Player)e.Item;
+            var player = (Player)e.Item;
 
             // In debug mode every player is treated as online with all settings enabled, whatever
             // the server reported.
             if (App.DEBUG_MODE)
             {
-                p.Online = true;
-                p.PlayerSettings = true;
-                p.VolumeSettings = true;
+                player.Online = true;
+                player.PlayerSettings = true;
+                player.VolumeSettings = true;
             }
 
             // An offline player only triggers a warning. The selection still goes ahead.
-            if (!p.Online)
+            if (!player.Online)
                 await DisplayAlert(AppResources.TitleAlert, AppResources.PlayerOffline, AppResources.Ok);
 
-            await SelectPlayer(p);
+            await SelectPlayer(player);
         }
 
         /// <summary>
@@ -106,14 +106,14 @@ namespace QuanoRia
         /// then upgraded, and only then are channels and import lists fetched. If the download
         /// fails, the whole selection stops and the page stays as it is.
         /// </summary>
-        private async Task SelectPlayer(Player p)
+        private async Task SelectPlayer(Player player)
         {
             UserDialogs.Instance.ShowLoading(AppResources.UpdatingDatabase);
 
             // The current version must be sent to the Player
-            await App.BellaNor.SendAppVersionToPlayer(p.PlayerId);
+            await App.BellaNor.SendAppVersionToPlayer(player.PlayerId);
 
-            var result = await App.BellaNor.Database.DownloadSoundTrackDatabase(p.RegionCode);
+            var result = await App.BellaNor.Database.DownloadSoundTrackDatabase(player.RegionCode);
             if (!result)
             {
                 UserDialogs.Instance.HideLoading();
@@ -127,32 +127,32 @@ namespace QuanoRia
             UserDialogs.Instance.ShowLoading(AppResources.RetrievingData);
 
             // Get Public Channels for this player
-            await App.BellaNor.Lists.GetPublicLists(p.PlayerId, App.User.UUID);
+            await App.BellaNor.Lists.GetPublicLists(player.PlayerId, App.User.UUID);
 
             // Check and get Private Lists
-            var dataResult = await App.BellaNor.Lists.GetImportLists(p.PlayerId, App.User.UUID);
+            var importLists = await App.BellaNor.Lists.GetImportLists(player.PlayerId, App.User.UUID);
 
             UserDialogs.Instance.HideLoading();
 
             // Cancelling the sheet or answering Later sends nothing, so the same lists are offered
             // again the next time the player is picked.
-            if (dataResult != null && dataResult.Count > 0)
+            if (importLists != null && importLists.Count > 0)
             {
-                var importList = await Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () =>
+                var answer = await Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () =>
                 {
-                    return await DisplayActionSheet(string.Format(AppResources.ImportListsFound, dataResult.Count), null, null, AppResources.Yes, AppResources.No, AppResources.Later);
+                    return await DisplayActionSheet(string.Format(AppResources.ImportListsFound, importLists.Count), null, null, AppResources.Yes, AppResources.No, AppResources.Later);
                 });
 
-                if (importList == AppResources.Yes)
+                if (answer == AppResources.Yes)
                 {
                     UserDialogs.Instance.ShowLoading(AppResources.ImportingLists);
-                    var impResult = await App.BellaNor.Database.ImportLists(dataResult);
+                    var imported = await App.BellaNor.Database.ImportLists(importLists);
 
-                    if (impResult)
+                    if (imported)
                     {
                         // The player is told the lists are ready only after the local import
                         // succeeds. On failure nothing is sent and the lists stay pending.
-                        await App.BellaNor.Lists.SetImportListsReady(p.PlayerId, true);
+                        await App.BellaNor.Lists.SetImportListsReady(player.PlayerId, true);
                         UserDialogs.Instance.HideLoading();
                     }
                     else
@@ -164,10 +164,10 @@ namespace QuanoRia
                         });
                     }
                 }
-                else if (importList == AppResources.No)
+                else if (answer == AppResources.No)
                 {
                     UserDialogs.Instance.ShowLoading(AppResources.Loading);
-                    await App.BellaNor.Lists.SetImportListsReady(p.PlayerId, false);
+                    await App.BellaNor.Lists.SetImportListsReady(player.PlayerId, false);
                     UserDialogs.Instance.HideLoading();
                 }
             }
@@ -180,9 +180,9 @@ namespace QuanoRia
             // selected player.
             Device.BeginInvokeOnMainThread(() =>
             {
-                App.BellaNor.CurrentPlayer = p;
+                App.BellaNor.CurrentPlayer = player;
 
-                if (p.LoadProgListRadio)
+                if (player.LoadProgListRadio)
                 {
                     App.Settings = new Settings(null, null, true);
                     Application.Current.MainPage = new NavigationPage(App.Settings)

@@ -37,7 +37,7 @@ namespace QuanoRia
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            StackLayout t1 = new StackLayout
+            StackLayout iconLayout = new StackLayout
             {
                 Children =
                 {
@@ -56,7 +56,7 @@ namespace QuanoRia
 
             name.SetBinding(Label.TextProperty, "Name");
 
-            StackLayout t2 = new StackLayout
+            StackLayout nameLayout = new StackLayout
             {
                 Children =
                 {
@@ -113,8 +113,8 @@ namespace QuanoRia
             // the model rather than here.
             overall.SetBinding(VisualElement.BackgroundColorProperty, "BackgroundColor");
 
-            overall.Children.Add(t1, 0, 0);
-            overall.Children.Add(t2, 1, 0);
+            overall.Children.Add(iconLayout, 0, 0);
+            overall.Children.Add(nameLayout, 1, 0);
             overall.Children.Add(button, 2, 0);
 
             View = overall;

@@ -115,7 +115,7 @@ namespace QuanoRia
             frames.Children.Add(timeFrame, 0, 0);
             frames.Children.Add(bpmFrame, 1, 0);
 
-            StackLayout t3 = new StackLayout()
+            StackLayout artistRow = new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal,
                 VerticalOptions = LayoutOptions.StartAndExpand,
@@ -162,7 +162,7 @@ namespace QuanoRia
             // Column 0 to 1 and row 0 to 2 makes the icon span both rows.
             overall.Children.Add(typeImage, 0, 1, 0, 2);
             overall.Children.Add(title, 1, 0);
-            overall.Children.Add(t3, 1, 1);
+            overall.Children.Add(artistRow, 1, 1);
 
             View = overall;
         }

@@ -12,9 +12,9 @@ namespace QuanoRia
 {
     public partial class Requests : ContentPage
     {
-        List<Request> tempRequestsList = new List<Request>();
+        List<Request> knownRequests = new List<Request>();
 
-        bool _startTimer = false;
+        bool _timerStarted = false;
         bool _alertPresented = false;
         public static RequestGroup RequestList;
         public static RequestGroup RequestQueueList;
@@ -84,9 +84,9 @@ namespace QuanoRia
         }
 
         /// <summary>
-        /// Diffs the combined accepted and queued lists against tempRequestsList by SongId, so a
-        /// song counts as new only once until it leaves both lists. Example: temp holds songs 1 and
-        /// 2, lists now hold 2 and 3, so 1 is dropped and 3 is added.
+        /// Diffs the combined accepted and queued lists against knownRequests by SongId, so a
+        /// song counts as new only once until it leaves both lists. Example: knownRequests holds
+        /// songs 1 and 2, lists now hold 2 and 3, so 1 is dropped and 3 is added.
         /// </summary>
         async Task NotifyNewRequest()
         {
@@ -94,28 +94,28 @@ namespace QuanoRia
                 var totalRequests = RequestList.ToList();
                 totalRequests.AddRange(RequestQueueList);
 
-                var newRequests = totalRequests.Where(p => !tempRequestsList.Any(p2 => p2.SongId == p.SongId)).ToList();
-                var oldRequests = tempRequestsList.Where(p => !totalRequests.Any(p2 => p2.SongId == p.SongId)).ToList();
+                var newRequests = totalRequests.Where(p => !knownRequests.Any(p2 => p2.SongId == p.SongId)).ToList();
+                var oldRequests = knownRequests.Where(p => !totalRequests.Any(p2 => p2.SongId == p.SongId)).ToList();
 
                 if (oldRequests.Count > 0)
                 {
-                    tempRequestsList = tempRequestsList.Except(oldRequests).ToList();
+                    knownRequests = knownRequests.Except(oldRequests).ToList();
                 }
 
                 if (newRequests.Count > 0)
                 {
 
-                    tempRequestsList.AddRange(newRequests);
+                    knownRequests.AddRange(newRequests);
 
                     // At most one alert is open at a time; new songs still go into
-                    // tempRequestsList, so the next alert's count includes them.
+                    // knownRequests, so the next alert's count includes them.
                     if (_alertPresented)
                         return;
 
                     _alertPresented = true;
 
                     // The count shown is every tracked request, not only the newly found ones.
-                    await DisplayAlert(AppResources.Requests, String.Format(AppResources.RequestsWaitingApproval, tempRequestsList.Count), AppResources.Ok);
+                    await DisplayAlert(AppResources.Requests, String.Format(AppResources.RequestsWaitingApproval, knownRequests.Count), AppResources.Ok);
 
                     _alertPresented = false;
 
@@ -265,9 +265,9 @@ namespace QuanoRia
             Title = AppResources.Requests;
 
             // Runs only on the first appearance; later tab switches do not create a second timer.
-            if (!_startTimer)
+            if (!_timerStarted)
             {
-                _startTimer = true;
+                _timerStarted = true;
                 
                 // When requests are not available for this player the list stays hidden and no
                 // reload timer starts.

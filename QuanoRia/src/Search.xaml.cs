@@ -24,7 +24,7 @@ namespace QuanoRia
         /// pending search alive.
         /// </summary>
         CancellationTokenSource throttleCts = new CancellationTokenSource();
-        private int _bpmLimit = 3;
+        private int _bpmMaxLength = 3;
 
 
         public Search()
@@ -70,11 +70,11 @@ namespace QuanoRia
             var entry = sender as Entry;
 
             int tempInt;
-            // Rejects anything longer than _bpmLimit characters (3, so at most 999) or anything
+            // Rejects anything longer than _bpmMaxLength characters (3, so at most 999) or anything
             // non-numeric by putting the previous text back. An empty or whitespace value is
             // allowed so the field can be cleared. Setting Text raises TextChanged again with the
             // old value, which then passes.
-            if (e.NewTextValue.Length > _bpmLimit || 
+            if (e.NewTextValue.Length > _bpmMaxLength || 
                 (!string.IsNullOrWhiteSpace(e.NewTextValue) 
                 && !int.TryParse(e.NewTextValue, out tempInt)))
             {
@@ -283,10 +283,10 @@ namespace QuanoRia
             // left out of the own lists offered here.
             favLists = favLists.Where((x) => !x.Id.Equals(1)).ToList();
 
-            var add = favLists.Select(x => x.Name).ToList();
-            add.Insert(0, AppResources.NewList);
+            var choices = favLists.Select(x => x.Name).ToList();
+            choices.Insert(0, AppResources.NewList);
 
-            var result = await DisplayActionSheet(AppResources.AddToPlaylist, AppResources.Cancel, null, add.ToArray());
+            var result = await DisplayActionSheet(AppResources.AddToPlaylist, AppResources.Cancel, null, choices.ToArray());
             if (result == null || result.Equals(AppResources.Cancel)) return;
 
             //Add to new playlist
@@ -328,8 +328,8 @@ namespace QuanoRia
                     // twice and the play time is added twice.
                     if (songList.Any(x => x.Equals(soundTrack.Id.ToString())))
                     {
-                        var confirmReplace = await DisplayAlert(AppResources.AddToPlaylist, string.Format(AppResources.ExistsInPlaylist, soundTrack.Title, found.Name), AppResources.Yes, AppResources.No);
-                        if (!confirmReplace)
+                        var addAgain = await DisplayAlert(AppResources.AddToPlaylist, string.Format(AppResources.ExistsInPlaylist, soundTrack.Title, found.Name), AppResources.Yes, AppResources.No);
+                        if (!addAgain)
                             return;
                     }
 
@@ -337,8 +337,8 @@ namespace QuanoRia
                     songList.Add(soundTrack.Id.ToString());
                     found.SongIndexes = string.Join(",", songList);
                     BellaNor.VellelorHelpers.AddSoundTrackPlayTimeToList(found, soundTrack);
-                    var asset = await App.BellaNor.Database.UpdateFavoriteList(found);
-                    if (asset)
+                    var updated = await App.BellaNor.Database.UpdateFavoriteList(found);
+                    if (updated)
                     {
                         UserDialogs.Instance.Toast(string.Format(AppResources.AddedToList, found.Name));
                     }

@@ -85,48 +85,48 @@ namespace QuanoRia
             if (items == null)
                 return;
 
-            foreach (var itm in items)
+            foreach (var item in items)
             {
                 // An item whose type cast or view creation throws is skipped, along with its
                 // separator, so the rest of the menu still renders.
                 try
                 {
-                    switch ((BellaNor.MenuItemType)itm.DesignType)
+                    switch ((BellaNor.MenuItemType)item.DesignType)
                     {
                         case BellaNor.MenuItemType.MainItem:
                             // A main item with children becomes a tappable category that opens a
                             // submenu. Without children it is only a header.
-                            if ((itm.SubItems?.Count() ?? 0) > 0)
-                                slMain.Children.Add(CreateCategory(itm));
+                            if ((item.SubItems?.Count() ?? 0) > 0)
+                                slMain.Children.Add(CreateCategory(item));
                             else
-                                slMain.Children.Add(new HeaderCell(itm.DisplayName));
+                                slMain.Children.Add(new HeaderCell(item.DisplayName));
                             break;
                         case BellaNor.MenuItemType.Button:
-                            slMain.Children.Add(CreateButton(itm));
+                            slMain.Children.Add(CreateButton(item));
                             break;
                         case BellaNor.MenuItemType.Bool:
-                            slMain.Children.Add(CreateSwitch(itm));
+                            slMain.Children.Add(CreateSwitch(item));
                             break;
                         case BellaNor.MenuItemType.Slider:
-                            slMain.Children.Add(CreateSlider(itm));
+                            slMain.Children.Add(CreateSlider(item));
                             break;
                         case BellaNor.MenuItemType.TextboxText:
-                            slMain.Children.Add(CreateEntry(itm, Keyboard.Default));
+                            slMain.Children.Add(CreateEntry(item, Keyboard.Default));
                             break;
                         case BellaNor.MenuItemType.TextboxNumber:
-                            slMain.Children.Add(CreateEntry(itm, Keyboard.Numeric));
+                            slMain.Children.Add(CreateEntry(item, Keyboard.Numeric));
                             break;
                         case BellaNor.MenuItemType.Seperator:
                             slMain.Children.Add(new HeaderCell());
                             break;
                         case BellaNor.MenuItemType.Label:
-                            slMain.Children.Add(CreateLabel(itm));
+                            slMain.Children.Add(CreateLabel(item));
                             break;
                         case BellaNor.MenuItemType.RadioListbox:
-                            slMain.Children.Add(CreateListBox(itm));
+                            slMain.Children.Add(CreateListBox(item));
                             break;
                         case BellaNor.MenuItemType.CheckListbox:
-                            slMain.Children.Add(CreateListBox(itm, true));
+                            slMain.Children.Add(CreateListBox(item, true));
                             break;
                     }
 
@@ -316,11 +316,11 @@ namespace QuanoRia
             {
                 // The slider reports fractional values. Rounding gives whole steps, e.g. 42.6
                 // becomes 43, and the same number is shown and sent.
-                var val = Math.Round(e.NewValue);
+                var rounded = Math.Round(e.NewValue);
                 // The unit is taken as the last space-separated word of the current text, e.g. "40
                 // %" keeps "%" and becomes "43 %". Text without a space is treated as all unit.
                 var unit = lbValue.Text.Split(' ').Last();
-                lbValue.Text = (item.ValueText = val + " " + unit);
+                lbValue.Text = (item.ValueText = rounded + " " + unit);
 
                 // Each move cancels the previous pending send, so only a value held still for 500
                 // ms reaches the player. OnlyOnRanToCompletion drops cancelled delays, and the
@@ -329,15 +329,15 @@ namespace QuanoRia
                 Task.Delay(TimeSpan.FromMilliseconds(500), throttleCts.Token)
                     .ContinueWith(async d =>
                     {
-                        int valInt = Convert.ToInt32(val);
+                        int newValue = Convert.ToInt32(rounded);
 
                         // Skips the call when the rounded value equals the last value the player
                         // accepted, e.g. dragging from 40 to 43 and back to 40 sends nothing.
-                        if (valInt == item.ValueType2)
+                        if (newValue == item.ValueType2)
                             return;
 
-                        if (await App.BellaNor.Settings.SetSetting(item.Type, valInt.ToString()))
-                            item.ValueType2 = valInt;
+                        if (await App.BellaNor.Settings.SetSetting(item.Type, newValue.ToString()))
+                            item.ValueType2 = newValue;
                     }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             };
 
@@ -575,21 +575,21 @@ namespace QuanoRia
 
                     UserDialogs.Instance.ShowLoading(QuanoRia.Resources.AppResources.Loading);
 
-                    var key = item.ValueType7.FirstOrDefault(x => x.Key.Equals(result));
+                    var choice = item.ValueType7.FirstOrDefault(x => x.Key.Equals(result));
 
                     // Choosing the entry that is already selected returns without a call. The
                     // loading dialog is hidden first, because it was shown just above.
-                    if (key.Key.Equals(selected.Key))
+                    if (choice.Key.Equals(selected.Key))
                     {
                         UserDialogs.Instance.HideLoading();
                         return;
                     }
 
-                    selected = key;
+                    selected = choice;
 
                     var newDic = new Dictionary<string, int>();
-                    foreach (var col in item.ValueType7)
-                        newDic.Add(col.Key, col.Equals(selected) ? 1 : 0);
+                    foreach (var option in item.ValueType7)
+                        newDic.Add(option.Key, option.Equals(selected) ? 1 : 0);
 
                     // ValueType7 changes only on success. The label and the captured `selected`
                     // still move to the new choice even when the call fails.

@@ -66,9 +66,9 @@ namespace QuanoRia
                     IList<Xamarin.Forms.View> children = ((Grid)item).Children;
 
                     Label label = (Label)children[0];
-                    Switch _switch = (Switch)children[1];
+                    Switch switchView = (Switch)children[1];
 
-                    dictionaryBack.Add(label.Text, _switch.IsToggled ? 1 : 0);
+                    dictionaryBack.Add(label.Text, switchView.IsToggled ? 1 : 0);
                 }
             }
 
@@ -99,7 +99,7 @@ namespace QuanoRia
                 Text = item.Key
             };
 
-            Switch _switch = new Switch()
+            Switch switchView = new Switch()
             {
                 OnColor = Colors.BaseOrange,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
@@ -107,9 +107,9 @@ namespace QuanoRia
                 IsToggled = item.Value == 1
             };
 
-            _switch.Toggled += async (sender, e) =>
+            switchView.Toggled += async (sender, e) =>
              {
-                 if (_switch.IsToggled)
+                 if (switchView.IsToggled)
                  {
                      // The count is taken before this switch's entry is updated, so with MaxValue
                      // 3 and three already on, a fourth is refused.
@@ -118,7 +118,7 @@ namespace QuanoRia
                          // Setting IsToggled back raises Toggled again; that nested pass takes the
                          // off branch and, since the dictionary still holds this key as 0, reaches
                          // the update and writes 0 unchanged.
-                         _switch.IsToggled = false;
+                         switchView.IsToggled = false;
 
                          await this.DisplayAlert(QuanoRia.Resources.AppResources.Limit, string.Format(QuanoRia.Resources.AppResources.SelectMaximum, this.menuItem.MaxValue), QuanoRia.Resources.AppResources.Ok);
                          return;
@@ -130,7 +130,7 @@ namespace QuanoRia
                      // refused; the count still includes this switch's old value of 1.
                      if (items.Where(x => x.Value == 1).Count() <= this.menuItem.MinValue)
                      {
-                         _switch.IsToggled = true;
+                         switchView.IsToggled = true;
 
                          await this.DisplayAlert(QuanoRia.Resources.AppResources.Limit, string.Format(QuanoRia.Resources.AppResources.SelectMinimum, this.menuItem.MinValue), QuanoRia.Resources.AppResources.Ok);
                          return;
@@ -140,7 +140,7 @@ namespace QuanoRia
                  // Remove then Add replaces the value; the key comes from the dictionary being
                  // iterated, so Add never meets a duplicate.
                  items.Remove(item.Key);
-                 items.Add(item.Key, _switch.IsToggled ? 1 : 0);
+                 items.Add(item.Key, switchView.IsToggled ? 1 : 0);
              };
 
             Grid grid = new Grid
@@ -160,7 +160,7 @@ namespace QuanoRia
             };
 
             grid.Children.Add(label, 0, 0);
-            grid.Children.Add(_switch, 1, 0);
+            grid.Children.Add(switchView, 1, 0);
             // The separator spans both columns of the single row and sits at its bottom edge.
             grid.Children.Add( new CachedImage()
             {

@@ -22,7 +22,7 @@ namespace QuanoRia
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            StackLayout t1 = new StackLayout
+            StackLayout iconLayout = new StackLayout
             {
                 Children =
                 {
@@ -41,7 +41,7 @@ namespace QuanoRia
 
             name.SetBinding(Label.TextProperty, "Name");
 
-            StackLayout t2 = new StackLayout
+            StackLayout nameLayout = new StackLayout
             {
                 Children =
                 {
@@ -51,7 +51,7 @@ namespace QuanoRia
 
             // The arrow uses the small icon size, since its column is only half as wide as the
             // icon column.
-            CachedImage toggle = new CachedImage()
+            CachedImage arrow = new CachedImage()
             {
                 WidthRequest = Constants.ListviewIconSmall,
                 HeightRequest = Constants.ListviewIconSmall,
@@ -62,12 +62,12 @@ namespace QuanoRia
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            StackLayout t3 = new StackLayout
+            StackLayout arrowLayout = new StackLayout
             {
                 Padding = new Thickness(0, 0, 16, 0),
                 Children =
                 {
-                    toggle
+                    arrow
                 }
             };
 
@@ -99,9 +99,9 @@ namespace QuanoRia
                 Width = new GridLength((int)(Constants.ListviewSingleRowHeight/2), GridUnitType.Absolute)
             });
 
-            overall.Children.Add(t1, 0, 0);
-            overall.Children.Add(t2, 1, 0);
-            overall.Children.Add(t3, 2, 0);
+            overall.Children.Add(iconLayout, 0, 0);
+            overall.Children.Add(nameLayout, 1, 0);
+            overall.Children.Add(arrowLayout, 2, 0);
 
             View = overall;
         }

@@ -22,7 +22,7 @@ namespace QuanoRia
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            StackLayout t1 = new StackLayout
+            StackLayout iconLayout = new StackLayout
             {
                 Children =
                 {
@@ -41,7 +41,7 @@ namespace QuanoRia
 
             name.SetBinding(Label.TextProperty, "Name");
 
-            StackLayout t2 = new StackLayout
+            StackLayout nameLayout = new StackLayout
             {
                 Children =
                 {
@@ -73,8 +73,8 @@ namespace QuanoRia
                 Width = GridLength.Star
             });
 
-            overall.Children.Add(t1, 0, 0);
-            overall.Children.Add(t2, 1, 0);
+            overall.Children.Add(iconLayout, 0, 0);
+            overall.Children.Add(nameLayout, 1, 0);
 
             View = overall;
         }

@@ -23,10 +23,10 @@ namespace QuanoRia
             lvSoundEffects.ItemTemplate = new DataTemplate(typeof(SoundEffectSubCell));
             lvSoundEffects.ItemTapped += lvSoundEffects_ItemTapped;
 
-            LoadCategories();
+            LoadSoundEffects();
         }
 
-        private void LoadCategories()
+        private void LoadSoundEffects()
         {
             // Sub-items come from the category passed in, so no player call is made here.
             soundEffects = _category.SubItems;

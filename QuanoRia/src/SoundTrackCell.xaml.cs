@@ -21,7 +21,7 @@ namespace QuanoRia
                 Source = Images.Placeholder
             };
 
-            StackLayout st1 = new StackLayout
+            StackLayout coverLayout = new StackLayout
             {
                 Children =
                 {
@@ -43,7 +43,7 @@ namespace QuanoRia
             // the labels empty.
             title.SetBinding(Label.TextProperty, "Soundtrack.Title");
 
-            StackLayout st2 = new StackLayout
+            StackLayout titleLayout = new StackLayout
             {
                 Children =
                 {
@@ -61,7 +61,7 @@ namespace QuanoRia
 
             artist.SetBinding(Label.TextProperty, "Soundtrack.Artist");
 
-            StackLayout st3 = new StackLayout
+            StackLayout artistLayout = new StackLayout
             {
                 Children =
                 {
@@ -129,9 +129,9 @@ namespace QuanoRia
             });
 
             // The cover and the two icon columns span both rows; title and artist share column 1.
-            overall.Children.Add(st1, 0, 1, 0, 2);
-            overall.Children.Add(st2, 1, 0);
-            overall.Children.Add(st3, 1, 1);
+            overall.Children.Add(coverLayout, 0, 1, 0, 2);
+            overall.Children.Add(titleLayout, 1, 0);
+            overall.Children.Add(artistLayout, 1, 1);
             overall.Children.Add(typeImage, 2, 3, 0, 2);
             overall.Children.Add(order, 3, 4, 0, 2);
 

@@ -15,7 +15,7 @@ namespace QuanoRia
         /// The handler receives the cell itself so the caller can read its binding context to find
         /// the track.
         /// </summary>
-        public delegate Task ButtonClickEvent(SoundTrackPlaylistCell m, EventArgs e);
+        public delegate Task ButtonClickEvent(SoundTrackPlaylistCell sender, EventArgs e);
 
         public event ButtonClickEvent OptionsClickListener;
 
@@ -50,7 +50,7 @@ namespace QuanoRia
                 Children = { soundtrackStatusIconControl, soundtrackStatusTextControl }
             };
 
-            var artworkControlLabel = new Label
+            var titleLabel = new Label
             {
                 VerticalOptions = LayoutOptions.EndAndExpand,
                 FontSize = 16,
@@ -58,10 +58,10 @@ namespace QuanoRia
                 FontAttributes = FontAttributes.Bold,
                 LineBreakMode = LineBreakMode.TailTruncation,                
             };
-            artworkControlLabel.SetBinding(Label.TextProperty, "SoundTrack.Title");
+            titleLabel.SetBinding(Label.TextProperty, "SoundTrack.Title");
             // This binding overrides the TextColor set in the initializer whenever the binding
             // context supplies a value.
-            artworkControlLabel.SetBinding(Label.TextColorProperty, "TextColor");
+            titleLabel.SetBinding(Label.TextColorProperty, "TextColor");
 
             var subtitleLabel = new Label
             {
@@ -118,7 +118,7 @@ namespace QuanoRia
             additionalControlsLayout.Children.Add(timeControlFrame, 0, 0);
             additionalControlsLayout.Children.Add(bpmControlFrame, 1, 0);
 
-            var overlayTextAndBarLayout = new StackLayout
+            var subtitleLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 Orientation = StackOrientation.Horizontal,
@@ -167,8 +167,8 @@ namespace QuanoRia
             // Add(view, left, right, top, bottom) uses exclusive right and bottom bounds, so this
             // spans column 0 over both rows.
             layout.Children.Add(soundtrackStatusLayout, 0, 1, 0, 2);
-            layout.Children.Add(artworkControlLabel, 1, 0);
-            layout.Children.Add(overlayTextAndBarLayout, 1, 1);
+            layout.Children.Add(titleLabel, 1, 0);
+            layout.Children.Add(subtitleLayout, 1, 1);
             // Spans column 2 over both rows, so the icon is centred across the full row height.
             layout.Children.Add(typeIconControlTwoRows, 2, 3, 0, 2);
             layout.Children.Add(optionsControlTwoRows, 3, 4, 0, 2);

@@ -42,14 +42,14 @@ namespace BellaNor
         /// <summary>
         /// The volume value is sent unchanged, with no range check on the client.
         /// </summary>
-        public async void SetVolume(int val)
+        public async void SetVolume(int volume)
         {
             try
             {
                 var dict = new KeyValuePair<string, string>[]
                 {
                         new KeyValuePair<string, string>("type", "volume"),
-                        new KeyValuePair<string, string>("action", val.ToString()),
+                        new KeyValuePair<string, string>("action", volume.ToString()),
                         new KeyValuePair<string, string>("sender", App.User.SenderName),
                         new KeyValuePair<string, string>("senderid", App.User.UUID)
                     };

@@ -95,14 +95,14 @@ namespace BellaNor
         /// <summary>
         /// Sends the list's song ids; mode is the number of the SendToPlayerType.
         /// </summary>
-        public async Task<bool> SendListToPlayer(FavoriteList list, SendToPlayerType type)
+        public async Task<bool> SendListToPlayer(FavoriteList list, SendToPlayerType mode)
         {
             return await VellelorHelpers.PutUserData(bellaNor, bellaNor.CurrentPlayer.PlayerId, new Dictionary<string, string>
             {
                 { "type", "favoritelist" },
                 { "action", list.SongIndexes },
                 { "name", list.Name },
-                { "mode", ((int)type).ToString() }
+                { "mode", ((int)mode).ToString() }
             });
         }
 

@@ -136,14 +136,14 @@ namespace BellaNor
                             }          
                         }
 
-                        var ss = json["settings"];
+                        var settings = json["settings"];
                         // Settings are optional in the response; when present they overwrite the
                         // player's pincode and volume in place.
-                        if (ss != null)
+                        if (settings != null)
                         {
-                            bellaNor.CurrentPlayer.PincodeActivate = (Boolean)ss["pincodeactivate"];
-                            bellaNor.CurrentPlayer.Pincode = (String)ss["pincode"];
-                            bellaNor.CurrentPlayer.Volume = (int)ss["volume"];
+                            bellaNor.CurrentPlayer.PincodeActivate = (Boolean)settings["pincodeactivate"];
+                            bellaNor.CurrentPlayer.Pincode = (String)settings["pincode"];
+                            bellaNor.CurrentPlayer.Volume = (int)settings["volume"];
                         }
 
                         var restrictions = json["restrictions"];
@@ -174,30 +174,30 @@ namespace BellaNor
         /// <summary>
         /// Any type other than "blacklist", including a missing one, is treated as a whitelist.
         /// </summary>
-        private void SetRestrictions(Newtonsoft.Json.Linq.JToken _restrictions)
+        private void SetRestrictions(Newtonsoft.Json.Linq.JToken restrictions)
         {
-            Restriction r = new Restriction();
+            Restriction restriction = new Restriction();
 
-            if ((String)_restrictions["type"] == "blacklist")
+            if ((String)restrictions["type"] == "blacklist")
             {
-                r.Blacklist = true;
-                r.Whitelist = false;
+                restriction.Blacklist = true;
+                restriction.Whitelist = false;
             }
             else
             {
-                r.Blacklist = false;
-                r.Whitelist = true;
+                restriction.Blacklist = false;
+                restriction.Whitelist = true;
             }
 
-            r.AllowAudio = (bool)_restrictions["type0"];
-            r.AllowVideo = (bool)_restrictions["type1"];
-            r.AllowKaraoke = (bool)_restrictions["type2"];
+            restriction.AllowAudio = (bool)restrictions["type0"];
+            restriction.AllowVideo = (bool)restrictions["type1"];
+            restriction.AllowKaraoke = (bool)restrictions["type2"];
 
             // The list is split on commas as one string; an empty list gives a single empty entry,
             // not an empty list.
-            r.Restrictions = _restrictions["list"].ToString().Split(',').ToList();
+            restriction.Restrictions = restrictions["list"].ToString().Split(',').ToList();
 
-            bellaNor.CurrentPlayer.Restriction = r;
+            bellaNor.CurrentPlayer.Restriction = restriction;
         }
 
         public void PlayNext(SoundTrack soundTrack)
@@ -260,14 +260,14 @@ namespace BellaNor
         /// <summary>
         /// The approval flag is sent as bool.ToString(), i.e. "True" or "False".
         /// </summary>
-        public async void ApproveRequest(Request soundTrack, Boolean approved)
+        public async void ApproveRequest(Request request, Boolean approved)
         {
             try
             {
                 var dict = new KeyValuePair<string, string>[]
                 {
                         new KeyValuePair<string, string>("type", "accept_request"),
-                        new KeyValuePair<string, string>("songid", soundTrack.SongId.ToString()),
+                        new KeyValuePair<string, string>("songid", request.SongId.ToString()),
                         new KeyValuePair<string, string>("action", approved.ToString()),
                         new KeyValuePair<string, string>("sender", App.User.SenderName),
                         new KeyValuePair<string, string>("senderid", App.User.UUID)

@@ -32,17 +32,17 @@ namespace BellaNor
 
         public async Task<bool> SetSetting(string type, Dictionary<string, int> dictionary)
         {
-            List<string> syncArray = new List<string>();
+            List<string> entries = new List<string>();
             foreach (var item in dictionary)
             {
                 // Each entry is encoded as "value|key", and entries are joined with commas, e.g.
                 // {"a":1,"b":2} gives "1|a,2|b".
-                syncArray.Add($"{item.Value}|{item.Key}");
+                entries.Add($"{item.Value}|{item.Key}");
             }
 
-            var actnParam = string.Join(",", syncArray);
+            var action = string.Join(",", entries);
 
-            return await SendRequest(type, actnParam);
+            return await SendRequest(type, action);
         }
 
         async Task<bool> SendRequest(string type, string action)
