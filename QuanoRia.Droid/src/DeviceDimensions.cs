@@ -75,14 +75,14 @@ namespace QuanoRia.Droid
         {
             Android.Content.Res.Resources resources = activity.Resources;
             // The activity's own display accessor exists from Android 11 (R) on.
-            Display display = (int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.R ? activity.Display : activity.WindowManager.DefaultDisplay;
+            Display display = Build.VERSION.SdkInt >= BuildVersionCodes.R ? activity.Display : activity.WindowManager.DefaultDisplay;
 
             // Returning here leaves every value from the previous call unchanged.
             if (resources == null || display == null)
                 return;
 
             // Calc ScreenHeight and ScreenWidth
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.R)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 Android.Graphics.Rect bounds = activity.WindowManager.CurrentWindowMetrics.Bounds;
                 // DensityDpi / 160 gives the dp scale; at 440 dpi that is 2.75, so 1080 px becomes
@@ -123,12 +123,12 @@ namespace QuanoRia.Droid
             // Without insets the navigation bar height ends up 0.
             if (windowInsets != null)
             {
-                if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.R)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
                 {
                     Android.Graphics.Insets bottomInsets = windowInsets.GetInsets(WindowInsets.Type.SystemBars());
                     navigationBottomInset = bottomInsets.Bottom;
                 }
-                else if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Q)
+                else if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                 {
                     // Taking the larger of the two bottom insets covers both button and gesture
                     // navigation.

@@ -9,7 +9,7 @@ using Xamarin.Forms.Xaml;
 
 namespace QuanoRia
 {
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddMedia : ContentPage
     {
         /// <summary>

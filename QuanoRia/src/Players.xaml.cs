@@ -138,7 +138,7 @@ namespace QuanoRia
             // again the next time the player is picked.
             if (importLists != null && importLists.Count > 0)
             {
-                var answer = await Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () =>
+                var answer = await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     return await DisplayActionSheet(string.Format(AppResources.ImportListsFound, importLists.Count), null, null, AppResources.Yes, AppResources.No, AppResources.Later);
                 });
@@ -158,7 +158,7 @@ namespace QuanoRia
                     else
                     {
                         UserDialogs.Instance.HideLoading();
-                        await Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () =>
+                        await Device.InvokeOnMainThreadAsync(async () =>
                         {
                             await DisplayAlert(AppResources.ImportLists, AppResources.GenericError, AppResources.Ok);
                         });
@@ -219,7 +219,7 @@ namespace QuanoRia
                 if (players == null)
                     await UserDialogs.Instance.AlertAsync(AppResources.CouldNotConnectServer, AppResources.ConnectionFailed,  AppResources.Ok);
                 else
-                    await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
+                    await Device.InvokeOnMainThreadAsync(() =>
                     {
                         lvPlayers.ItemsSource = players;
                     });

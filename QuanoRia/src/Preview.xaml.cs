@@ -69,7 +69,7 @@ namespace QuanoRia
                     {
                         // The callback lets the player close this popup itself when playback
                         // fails.
-                        _videoView = new VideoView(new Action(async () => await ClosePreview()))
+                        _videoView = new VideoView(async () => await ClosePreview())
                         {
                             WidthRequest = width,
                             HeightRequest = height,

@@ -137,7 +137,7 @@ namespace QuanoRia
             var firstRequest = requestList.FirstOrDefault();
             if (firstRequest == null || !firstRequest.SongId.Equals(request.SongId))
             {
-                UserDialogs.Instance.Toast(AppResources.ApproveFirstRequest, default(TimeSpan?));
+                UserDialogs.Instance.Toast(AppResources.ApproveFirstRequest);
                 return;
             }
 
@@ -152,7 +152,7 @@ namespace QuanoRia
             var firstRequest = requestList.FirstOrDefault();
             if (firstRequest == null || !firstRequest.SongId.Equals(request.SongId))
             {
-                UserDialogs.Instance.Toast(AppResources.ApproveFirstRequest, default(TimeSpan?));
+                UserDialogs.Instance.Toast(AppResources.ApproveFirstRequest);
                 return;
             }
 
@@ -175,7 +175,7 @@ namespace QuanoRia
             // sheet is open, so the tapped request still matches requestList.
             timer.Stop();
 
-            Request request = ((Request)e.Item);
+            Request request = (Request)e.Item;
             var actions = new List<string>();
 
             // Accept and Decline are offered only for the first request, matching the check in

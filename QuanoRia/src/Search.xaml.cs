@@ -69,14 +69,13 @@ namespace QuanoRia
         {
             var entry = sender as Entry;
 
-            int tempInt;
             // Rejects anything longer than _bpmMaxLength characters (3, so at most 999) or anything
             // non-numeric by putting the previous text back. An empty or whitespace value is
             // allowed so the field can be cleared. Setting Text raises TextChanged again with the
             // old value, which then passes.
             if (e.NewTextValue.Length > _bpmMaxLength || 
                 (!string.IsNullOrWhiteSpace(e.NewTextValue) 
-                && !int.TryParse(e.NewTextValue, out tempInt)))
+                && !int.TryParse(e.NewTextValue, out _)))
             {
                 entry.Text = e.OldTextValue ?? string.Empty;
             }
@@ -128,7 +127,7 @@ namespace QuanoRia
                 // FromCurrentSynchronizationContext runs the search on the UI thread, which it
                 // needs because it touches the list and label.
                 Task.Delay(TimeSpan.FromMilliseconds(500), throttleCts.Token)
-                    .ContinueWith((NOT_USED) =>
+                    .ContinueWith(_ =>
                     {
                         if (!string.IsNullOrEmpty(e.NewTextValue))
                         {
@@ -270,8 +269,7 @@ namespace QuanoRia
             }
             else if (action.Equals(AppResources.Preview))
             {
-                Preview p = new Preview(item);
-                await Navigation.PushPopupAsync(p);
+                await Navigation.PushPopupAsync(new Preview(item));
             }
 
         }

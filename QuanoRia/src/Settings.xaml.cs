@@ -400,7 +400,7 @@ namespace QuanoRia
 
                 // Numeric fields accept only text that parses as an int. An empty field is allowed
                 // while typing and becomes "0" on unfocus.
-                if (keyboard == Keyboard.Numeric && !String.IsNullOrEmpty(e.NewTextValue) && !int.TryParse(e.NewTextValue, out var val))
+                if (keyboard == Keyboard.Numeric && !String.IsNullOrEmpty(e.NewTextValue) && !int.TryParse(e.NewTextValue, out _))
                     entry.Text = e.OldTextValue;
             };
 

@@ -9,7 +9,7 @@ namespace QuanoRia
     /// </summary>
     public class SoundEffectCell : ViewCell
     {
-        public SoundEffectCell() : base()
+        public SoundEffectCell()
         {
             CachedImage image = new CachedImage()
             {
@@ -92,11 +92,11 @@ namespace QuanoRia
                 Width = GridLength.Star
             });
 
-            // The arrow column is half the row height, cast to int; with a row height of 55 it
+            // The arrow column is half the row height in whole units; with a row height of 55 it
             // becomes 27.
             overall.ColumnDefinitions.Add(new ColumnDefinition
             {
-                Width = new GridLength((int)(Constants.ListviewSingleRowHeight/2), GridUnitType.Absolute)
+                Width = new GridLength(Constants.ListviewSingleRowHeight / 2, GridUnitType.Absolute)
             });
 
             overall.Children.Add(iconLayout, 0, 0);

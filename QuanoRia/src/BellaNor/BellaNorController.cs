@@ -292,9 +292,7 @@ namespace BellaNor
                     {
                         if (response.IsSuccessStatusCode)
                         {
-                            var s = await response.Content.ReadAsStreamAsync();
-
-                            using (var responseStream = new StreamReader(s))
+                            using (var responseStream = new StreamReader(await response.Content.ReadAsStreamAsync()))
                             {
                                 JObject json = JObject.Parse(responseStream.ReadToEnd());
                                 Player player = new Player(json);

@@ -35,7 +35,6 @@ namespace BellaNor
         {
             var requests = new RequestGroup(QuanoRia.Resources.AppResources.RequestsSelectable);
             var requestsInQueue = new RequestGroup(QuanoRia.Resources.AppResources.RequestsInQueue);
-            var soundTracks = new List<SoundTrack>();
             var playlist = new List<SoundTrackContainer>();
 
             try
@@ -125,8 +124,6 @@ namespace BellaNor
                                 BPM = bpmInt,
                               
                             };
-                                                   
-                            soundTracks.Add(soundTrack);
 
                             // Tracks with status 0 are parsed but kept out of the visible
                             // playlist.
@@ -146,8 +143,7 @@ namespace BellaNor
                             bellaNor.CurrentPlayer.Volume = (int)settings["volume"];
                         }
 
-                        var restrictions = json["restrictions"];
-                        SetRestrictions(restrictions);
+                        SetRestrictions(json["restrictions"]);
 
                         // The response string is stored only after a full parse, so a throw part
                         // way leaves the cached string from the catch as null and forces a reparse
