@@ -33,7 +33,7 @@ namespace QuanoRia
                     CreateList();
                 }));
             // Only iOS loads here; other platforms wait for OnAppearing.
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
                 LoadData();
         }
 
@@ -121,7 +121,7 @@ namespace QuanoRia
             // Android loads on first appearing, while iOS already loaded in the constructor.
             // Favourite lists reload on every later appearing so that changes made on other pages
             // show up.
-            if(!_loaded && Xamarin.Forms.Device.RuntimePlatform == "Android" || _loaded && _isFavoriteLists)
+            if(!_loaded && Device.RuntimePlatform == Device.Android || _loaded && _isFavoriteLists)
                 LoadData();
         }
     }

@@ -37,7 +37,7 @@ namespace QuanoRia
             ToolbarItems.Add(new ToolbarItem(AppResources.ListOptions, Images.NavbarListOptions, ToolbarItemActionGenre));
             // iOS loads in the constructor, while Android waits for OnAppearing. Each platform
             // then loads once unless a favourite change reloads the list.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 LoadData();
             }

@@ -41,7 +41,7 @@ namespace QuanoRia
         public const string NavbarListOptions = "navbar_listoptions.png";
         public const string NavbarMenu = "navbar_menu.png";
 
-        // MainTabbedPage compares the All lists and Requests names with these literals.
+        // MainTabbedPage tells the All lists and Requests tabs apart by these names.
         public const string TabbarAddMedia = "tabbar_addmedia.png";
         public const string TabbarAllLists = "tabbar_alllists.png";
         public const string TabbarPlaylist = "tabbar_playlist.png";

@@ -122,12 +122,12 @@ namespace QuanoRia
             base.OnCurrentPageChanged();
             
             // Load AllLists when opened. Only once.
-            if (_skipFirstAllLists && CurrentPage.Icon.File.Equals("tabbar_alllists.png"))
+            if (_skipFirstAllLists && CurrentPage.Icon.File.Equals(Images.TabbarAllLists))
             {
                 _skipFirstAllLists = false;
                 App.EventHandlers.LoadAllLists();
             }
-            else if (_skipFirstRequests && CurrentPage.Icon.File.Equals("tabbar_requests.png"))
+            else if (_skipFirstRequests && CurrentPage.Icon.File.Equals(Images.TabbarRequests))
             {
                 _skipFirstRequests = false;
                 App.EventHandlers.LoadRequests();

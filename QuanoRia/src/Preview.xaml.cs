@@ -60,7 +60,7 @@ namespace QuanoRia
                 // Audio gets a fixed strip height per platform, while video uses a 16:9 box from
                 // the width, so 328 wide gives 184.5 high.
                 var height = _soundTrack.Type.Equals(MediaType.Audio) ? 
-                                (Device.RuntimePlatform == "iOS" ? 46 : 88) : width / 16 * 9;
+                                (Device.RuntimePlatform == Device.iOS ? 46 : 88) : width / 16 * 9;
                 var stream = App.BellaNor.Media.GetStreamUrl(_soundTrack.Id, _soundTrack.Type);
 
                 await Device.InvokeOnMainThreadAsync(async () =>

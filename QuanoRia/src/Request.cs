@@ -51,9 +51,9 @@ namespace QuanoRia
                 // 1 is video and 2 is karaoke. Any other value, including 0, shows the music icon.
                 switch (Type)
                 {
-                    case 1:
+                    case MediaType.Video:
                         return Images.ListviewVideo;
-                    case 2:
+                    case MediaType.Karaoke:
                         return Images.ListviewKaraoke;
                     default:
                         return Images.ListviewMusic;

@@ -67,13 +67,13 @@ namespace QuanoRia
                 var totalCount = RequestList.Count + RequestQueueList.Count;
                 // iOS shows the total on the tab badge and returns, so the alert below only runs
                 // on Android.
-                if (Device.RuntimePlatform == "iOS" && App.MainTabbedPage != null)
+                if (Device.RuntimePlatform == Device.iOS && App.MainTabbedPage != null)
                 {
                     App.MainTabbedPage.SetiOSRequestBadge(totalCount);
                     return;
                 }
 
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     // Not awaited, so a tick does not wait for the alert to be closed.
                     NotifyNewRequest();
@@ -226,7 +226,7 @@ namespace QuanoRia
         {
             // On Android the lists may still be null here; on iOS ItemsSource may be set to null
             // groups.
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 if (RequestList == null || RequestQueueList == null)
                     return;
@@ -274,7 +274,7 @@ namespace QuanoRia
                 if (!lvRequests.IsVisible)
                     return;
                 
-                if (Device.RuntimePlatform == "iOS" && !lvRequests.IsRefreshing)
+                if (Device.RuntimePlatform == Device.iOS && !lvRequests.IsRefreshing)
                 {
                     LoadData(); //Because on Android if I load data before the timer, it not opens the requests page. I dont know why.
                 }

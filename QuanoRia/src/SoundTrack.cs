@@ -65,9 +65,9 @@ namespace QuanoRia
                 // else is music.
                 switch (Type)
                 {
-                    case 1:
+                    case MediaType.Video:
                         return Images.ListviewVideo;
-                    case 2:
+                    case MediaType.Karaoke:
                         return Images.ListviewKaraoke;
                     default:
                         return Images.ListviewMusic;

@@ -43,22 +43,22 @@ namespace QuanoRia
         /// Type 1 is video, 2 is karaoke; every other value, including unknown ones, falls back to
         /// music.
         /// </summary>
-        private void SetTypeIcon(int _val)
+        private void SetTypeIcon(int _type)
         {
-            switch (_val)
+            switch (_type)
             {
                 default:
                     {
                         TypeIcon = Images.ListviewMusic;
                         break;
                     }
-                case 1:
+                case MediaType.Video:
                 {
                     TypeIcon = Images.ListviewVideo;
                     break;
                 }
 
-                case 2:
+                case MediaType.Karaoke:
                 {
                     TypeIcon = Images.ListviewKaraoke;
                     break;
