@@ -14,7 +14,7 @@ namespace QuanoRia.Tests
     public class DeviceRuleTests
     {
         [Fact]
-        public void J17_DeviceDimensionsFromTheActivityAndInsets()
+        public void DeviceDimensionsFromTheActivityAndInsets()
         {
             var activity = new Activity();
             var d = new DeviceDimensions(activity, new WindowInsets { SystemBarsInsets = new Insets { Bottom = 132 } }, activity.IsInMultiWindowMode);

@@ -42,7 +42,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J7_RequestsAlertPreviewAcceptDecline()
+        public void RequestsAlertPreviewAcceptDecline()
         {
             using var s = new AppSession();
             s.Pick();
@@ -73,7 +73,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J8_GroupSongsStarOwnListPersonalListPlaylistPreview()
+        public void GroupSongsStarOwnListPersonalListPlaylistPreview()
         {
             using var s = new AppSession();
             s.Pick();
@@ -101,7 +101,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J9_PersonalListsCreateCopyRenameSendLoadDelete()
+        public void PersonalListsCreateCopyRenameSendLoadDelete()
         {
             using var s = new AppSession();
             s.Pick(importAnswer: "Yes");
@@ -148,7 +148,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J10_SearchTextAndBpmThenStarOwnListPlaylistPreview()
+        public void SearchTextAndBpmThenStarOwnListPlaylistPreview()
         {
             using var s = new AppSession();
             s.Pick();
@@ -173,7 +173,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J11_AddMediaUploadAndSendNoCameraNoUploadRight()
+        public void AddMediaUploadAndSendNoCameraNoUploadRight()
         {
             using var s = new AppSession();
             s.Pick();
@@ -198,7 +198,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J12_PreviewPlaysAndStopsOnCloseAndFailedStreamClosesIt()
+        public void PreviewPlaysAndStopsOnCloseAndFailedStreamClosesIt()
         {
             using var s = new AppSession();
             s.Pick();

@@ -16,7 +16,7 @@ namespace QuanoRia.Tests
         static string Setting(AppSession s, string key) => s.Status()["settings"][key].ToString();
 
         [Fact]
-        public void J2_AddPlayerWithAndWithoutPincode_WrongCodeAlerts()
+        public void AddPlayerWithAndWithoutPincode_WrongCodeAlerts()
         {
             using var s = new AppSession();
             s.Add("BAR02_P1234", "Bar Noord");
@@ -27,7 +27,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J3_DeletePlayer()
+        public void DeletePlayer()
         {
             using var s = new AppSession();
             s.Add("CAFE01", "Cafe Quano");
@@ -42,7 +42,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J4_PickPlayer_ImportYes_ShowsTabs()
+        public void PickPlayer_ImportYes_ShowsTabs()
         {
             using var s = new AppSession();
             s.Pick(importAnswer: "Yes");
@@ -58,7 +58,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J4_ImportLaterAsksAgain_NoDeclines()
+        public void ImportLaterAsksAgain_NoDeclines()
         {
             using var s = new AppSession();
             s.Pick();
@@ -73,7 +73,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J4_OfflinePlayerGetsAllListsOnly()
+        public void OfflinePlayerGetsAllListsOnly()
         {
             using var s = new AppSession();
             s.Pick("HALL04", "Hall Zuid", null);
@@ -82,7 +82,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J5_ProgramLists_SubLists_AddAndReplace()
+        public void ProgramLists_SubLists_AddAndReplace()
         {
             using var s = new AppSession();
             s.Pick();
@@ -103,7 +103,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J6_PlaylistTab_EditsControlsVolumeRequests()
+        public void PlaylistTab_EditsControlsVolumeRequests()
         {
             using var s = new AppSession();
             s.Pick();
@@ -131,7 +131,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J14_SoundEffects()
+        public void SoundEffects()
         {
             using var s = new AppSession();
             s.Pick();

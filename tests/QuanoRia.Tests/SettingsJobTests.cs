@@ -33,7 +33,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J13_SettingsSendEveryItemTypeAndCloseKeepsTheMenu()
+        public void SettingsSendEveryItemTypeAndCloseKeepsTheMenu()
         {
             using var s = new AppSession();
             OpenSettings(s);
@@ -93,7 +93,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J13_RadioPlayerShowsSettingsAloneAndItsBackAsksToExit()
+        public void RadioPlayerShowsSettingsAloneAndItsBackAsksToExit()
         {
             using var s = new AppSession();
             s.AddPlayer("RADIO03");
@@ -121,7 +121,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J15_MenuLeadsToAboutAndBackToPlayersWhichStopsTheTimers_TabBackAsksToExit()
+        public void MenuLeadsToAboutAndBackToPlayersWhichStopsTheTimers_TabBackAsksToExit()
         {
             using var s = new AppSession();
             s.Pick();
@@ -153,7 +153,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J16_AboutShowsTheVersion()
+        public void AboutShowsTheVersion()
         {
             using var s = new AppSession();
             s.Phone.Tap("About");
@@ -163,7 +163,7 @@ namespace QuanoRia.Tests
         }
 
         [Fact]
-        public void J18_DatabaseNamesAndVersionLastAcrossRestarts()
+        public void DatabaseNamesAndVersionLastAcrossRestarts()
         {
             using var s = new AppSession();
             s.Pick();

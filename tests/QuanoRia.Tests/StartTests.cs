@@ -6,7 +6,7 @@ namespace QuanoRia.Tests
     public class StartTests
     {
         [Fact]
-        public void J1_StartShowsPlayersAndRefreshesStoredOnes()
+        public void StartShowsPlayersAndRefreshesStoredOnes()
         {
             using var s = new AppSession();
             Assert.Contains("Choose a player to connect to", s.Phone.Screen());
