@@ -10,7 +10,7 @@ namespace Android.App
         public Resources Resources { get; set; } = new Resources();
 
         // Below R (API 30) the device has no such method.
-        public Display Display => (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.R ? WindowManager.DefaultDisplay : throw new MissingMethodException("Activity.getDisplay");
+        public Display Display => Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.R ? WindowManager.DefaultDisplay : throw new MissingMethodException("Activity.getDisplay");
 
         public WindowManager WindowManager { get; set; } = new WindowManager();
 
